@@ -1,0 +1,9 @@
+namespace Elysium.SlaveNode
+{
+    /// <summary>
+    /// Base for list entries, both components and separators.
+    /// </summary>
+    public class ComponentListItem
+    {
+    }
+}

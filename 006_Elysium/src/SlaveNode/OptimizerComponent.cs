@@ -1,0 +1,9 @@
+namespace Elysium.SlaveNode
+{
+    /// <summary>
+    /// Adds nothing to AsfalisComponent.
+    /// </summary>
+    public class OptimizerComponent : AsfalisComponent
+    {
+    }
+}
