@@ -1,0 +1,23 @@
+using System;
+using System.IO;
+
+namespace Elysium.Tests.Helpers
+{
+	/// <summary>A fresh folder under the temp folder, removed on dispose.</summary>
+	public sealed class TempFolder : IDisposable
+	{
+		public string Path { get; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "elysium-tests-" + Guid.NewGuid().ToString("N"));
+
+		public TempFolder()
+		{
+			Directory.CreateDirectory(Path);
+		}
+
+		public string File(string name) => System.IO.Path.Combine(Path, name);
+
+		public void Dispose()
+		{
+			try { Directory.Delete(Path, true); } catch (IOException) { }
+		}
+	}
+}
