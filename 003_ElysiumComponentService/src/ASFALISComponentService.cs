@@ -6,7 +6,7 @@ using System.Reflection;
 using System.ServiceProcess;
 using System.Threading;
 using Elysium.SlaveNode;
-using Elysium.SlaveNode.WindowsService;
+using Elysium.JalsatoRemoteWindowsService;
 
 namespace Elysium.Component.Service
 {

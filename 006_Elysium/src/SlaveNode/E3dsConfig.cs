@@ -118,7 +118,7 @@ namespace Elysium.SlaveNode
             }
         }
 
-        public bool IsTypeMatched(AsfalisConfigSetting.ServiceDefinition service)
+        public bool IsTypeMatched(ServiceDefinition service)
         {
             // A writer or reader service also accepts Adapter-typed entries; an adapter that is
             // neither accepts only Adapter entries.
@@ -140,7 +140,7 @@ namespace Elysium.SlaveNode
             return (Type == E3dsConfigType.Optimizer);
         }
 
-        public static E3dsConfigType GetType(AsfalisConfigSetting.ServiceDefinition service)
+        public static E3dsConfigType GetType(ServiceDefinition service)
         {
             // Every non-adapter service is an optimizer; the writer and reader checks only apply
             // to adapters.

@@ -5,7 +5,7 @@ using System.Xml;
 
 using System.Security.Cryptography;
 
-using Elysium.SlaveNode.WindowsService;
+using Elysium.JalsatoRemoteWindowsService;
 
 namespace Elysium.SlaveNode
 {

@@ -84,7 +84,7 @@ namespace Elysium.SlaveNode
 
             return ProviderProxy.Create(MonitorAddress,
                                         Port,
-                                        UseTls ? ProviderProxy.Protocol.Tls : ProviderProxy.Protocol.Tcp,
+                                        UseTls ? ProviderProxy.Protocol.Https : ProviderProxy.Protocol.Http,
                                         true);
         }
 

@@ -69,7 +69,7 @@ namespace Elysium.WorkerNode
         private IProvider CreateProvider()
         {
             if (InvalidPort) return null;
-            return ProviderProxy.Create(MonitorAddress, Port, UseTls ? ProviderProxy.Protocol.HttpSecure : ProviderProxy.Protocol.HttpNormal, true);
+            return ProviderProxy.Create(MonitorAddress, Port, UseTls ? ProviderProxy.Protocol.Https : ProviderProxy.Protocol.Http, true);
         }
 
         private string MonitorAddress

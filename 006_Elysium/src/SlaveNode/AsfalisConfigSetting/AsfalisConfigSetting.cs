@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 
-namespace Elysium.SlaveNode.AsfalisConfigSetting
+namespace Elysium.SlaveNode
 {
     public class AsfalisConfigSetting
     {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Xml;
 
-namespace Elysium.SlaveNode.AsfalisConfigSetting
+namespace Elysium.SlaveNode
 {
     public class CadInfo
     {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 
-namespace Elysium.SlaveNode.AsfalisConfigSetting
+namespace Elysium.SlaveNode
 {
     public class ServiceDefinitionCreator
     {
@@ -81,13 +81,13 @@ namespace Elysium.SlaveNode.AsfalisConfigSetting
                 if (IsCadFeatureReader)
                 {
                     // 頭についてる epf2 を除去する
-                    return Id.Substring(4) + "cf";
+                    return NormarizeCadInfo(Id.Substring(4)) + "cf";
                 }
 
                 if (IsCadFeatureWriter)
                 {
                     // 末尾についてる 2epf を除去する
-                    return Id.Substring(0, Id.Length - 4) + "cf";
+                    return NormarizeCadInfo(Id.Substring(0, Id.Length - 4)) + "cf";
                 }
 
                 if (IsIncrementalReader)

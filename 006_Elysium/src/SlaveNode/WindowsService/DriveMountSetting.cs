@@ -1,8 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography;
 
-namespace Elysium.SlaveNode.WindowsService
+namespace Elysium.JalsatoRemoteWindowsService
 {
     public class DriveMountSetting
     {
@@ -14,6 +15,14 @@ namespace Elysium.SlaveNode.WindowsService
         public DriveMountSetting()
         {
             this.Password = new AesPassword();
+        }
+
+        public DriveMountSetting(string letter, string uncPath, string userName, AesPassword password)
+        {
+            this.Letter = letter;
+            this.UncPath = uncPath;
+            this.UserName = userName;
+            this.Password = password;
         }
 
         public bool Mountable()
@@ -79,6 +88,40 @@ namespace Elysium.SlaveNode.WindowsService
             }
 
             return string.Format("net use {0} /delete", this.Letter);
+        }
+
+        /// <summary>
+        /// Runs MountCommand through %ComSpec% /c; false when it exits with a positive code.
+        /// </summary>
+        public bool Mount(out string message)
+        {
+            return RunCommand("echo \"\" | " + MountCommand(), out message);
+        }
+
+        /// <summary>
+        /// Runs UnmountCommand through %ComSpec% /c; false when it exits with a positive code.
+        /// </summary>
+        public bool Unmount(out string message)
+        {
+            return RunCommand(UnmountCommand(), out message);
+        }
+
+        private static bool RunCommand(string command, out string message)
+        {
+            var startInfo = new ProcessStartInfo(Environment.GetEnvironmentVariable("ComSpec"), "/c " + command)
+            {
+                UseShellExecute = false,
+                CreateNoWindow = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            using (var p = Process.Start(startInfo))
+            {
+                var error = p.StandardError.ReadToEndAsync();
+                message = p.StandardOutput.ReadToEnd() + error.Result;
+                p.WaitForExit();
+                return p.ExitCode <= 0;
+            }
         }
 
         public static bool IsNullOrEmpty(DriveMountSetting dms)
@@ -165,7 +208,7 @@ namespace Elysium.SlaveNode.WindowsService
         /// Each call creates a new random key and IV and stores them next to the ciphertext. An
         /// empty input gives an empty password.
         /// </summary>
-        public static AesPassword encrypt(string plainPassword)
+        public static AesPassword Encrypt(string plainPassword)
         {
             if (string.IsNullOrEmpty(plainPassword))
             {

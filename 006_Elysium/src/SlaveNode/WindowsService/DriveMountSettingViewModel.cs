@@ -33,7 +33,7 @@ namespace Elysium.SlaveNode.WindowsService
             // alone does not count.
             return (!string.IsNullOrEmpty(UserName) &&
                 !AesPassword.IsNullOrEmpty(Password) &&
-                Password.Configured);
+                Password.Configured());
         }
 
         public bool Empty()
