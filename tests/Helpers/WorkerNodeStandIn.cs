@@ -23,7 +23,7 @@ namespace Elysium.Tests.Helpers
 			}
 		}
 
-		public static string Stub(string name) => Path.Combine(RepositoryRoot, "stubs", name);
+		public static string Stub(string name) => Path.Combine(RepositoryRoot, "stubs", "bin", name);
 
 		public int Port { get; }
 		private readonly Process _process;
