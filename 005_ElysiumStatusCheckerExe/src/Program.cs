@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Elysium.WorkerNode;
+using ServiceConfig = Elysium.WorkerNode.ServiceConfig;
 
 namespace Elysium.StatusCheckerExe
 {
