@@ -29,7 +29,7 @@ namespace Elysium.Tests.WorkerNodeLibrary
 				int first = WorkerNodeStandIn.FreePort(), second = WorkerNodeStandIn.FreePort();
 				settings.WriteServiceConfig(@"bind_address=""127.0.0.1""", first, second);
 				settings.Set("LogDirectory", settings.Root.File("logs"), "WorkerNode");
-				var launcher = WorkerLauncher.Create(Path.GetDirectoryName(WorkerNodeStandIn.Stub("")), Elysium.WorkerNode.SettingUtilityWrapper.Load());
+				var launcher = Elysium.WorkerNode.WorkerLauncher.Create(Path.GetDirectoryName(WorkerNodeStandIn.Stub("")), Elysium.WorkerNode.SettingUtilityWrapper.Load());
 				var firstStatus = new StatusChecker(new Communication("127.0.0.1", false, first));
 				var secondStatus = new StatusChecker(new Communication("127.0.0.1", false, second));
 				try
@@ -57,7 +57,7 @@ namespace Elysium.Tests.WorkerNodeLibrary
 			using (var settings = new SettingsEnvironment())
 			using (var install = new TempFolder())
 			{
-				var launcher = WorkerLauncher.Create(install.Path, Elysium.WorkerNode.SettingUtilityWrapper.Load());
+				var launcher = Elysium.WorkerNode.WorkerLauncher.Create(install.Path, Elysium.WorkerNode.SettingUtilityWrapper.Load());
 				Assert.Equal("StartWorkerNodeBatNotFoundException", Assert.ThrowsAny<Exception>(() => launcher.StartAll()).GetType().Name);
 			}
 		}
