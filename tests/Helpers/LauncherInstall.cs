@@ -31,10 +31,12 @@ namespace Elysium.Tests.Helpers
 			}
 		}
 
+		public string Driver => folder.File("bin/LauncherDriver.exe");
+
 		/// <summary>Runs LauncherViewModel with the arguments; returns ErrorCode and the messages.</summary>
 		public int Run(string arguments, out string output)
 		{
-			var startInfo = new System.Diagnostics.ProcessStartInfo(folder.File("bin/LauncherDriver.exe"), arguments)
+			var startInfo = new System.Diagnostics.ProcessStartInfo(Driver, arguments)
 			{
 				UseShellExecute = false,
 				RedirectStandardOutput = true,
