@@ -11,7 +11,8 @@ namespace Elysium.ApplicationBase.ViewModel
     private readonly Func<string> _onGettingDirectory;
     private readonly Action<string> _onSettingDirectory;
 
-    public DirectorySelectionCommandViewModel(string displayName, UserInteraction userInteraction, Func<string> onGettingDirectory, Action<string> onSettingDirectory)
+    // unusedOption: 007 passes one more argument, which this class does not use.
+    public DirectorySelectionCommandViewModel(string displayName, UserInteraction userInteraction, Func<string> onGettingDirectory, Action<string> onSettingDirectory, object unusedOption = null)
     {
       _onGettingDirectory = onGettingDirectory;
       _onSettingDirectory = onSettingDirectory;

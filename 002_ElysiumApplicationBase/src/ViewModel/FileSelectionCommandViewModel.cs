@@ -9,7 +9,8 @@ namespace Elysium.ApplicationBase.ViewModel
     public bool IsOk { get; set; }
     public string InitialDirectory { get; set; }
 
-    public FileSelectionCommandViewModel(string displayName, UserInteraction userInteraction, Func<string> onGettingFilePath, Action<string, int> onSettingFilePath, bool forSave = false)
+    // unusedOption: 007 passes one more argument, which this class does not use.
+    public FileSelectionCommandViewModel(string displayName, UserInteraction userInteraction, Func<string> onGettingFilePath, Action<string, int> onSettingFilePath, bool forSave = false, bool unusedOption = false)
     {
       _onGettingFilePath = onGettingFilePath;
       _onSettingFilePath = onSettingFilePath;

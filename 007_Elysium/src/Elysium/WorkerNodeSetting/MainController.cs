@@ -11,6 +11,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using static Elysium.WorkerNodeSetting.ViewModel.WorkerConfigurationViewModel;
 using static Elysium.WorkerNodeSetting.ViewModel.WorkerNodeViewModel;
+using PerPortConfiguration = Elysium.WorkerNodeSetting.Model.PerPortConfiguration;
+using WorkerConfiguration = Elysium.WorkerNodeSetting.Model.WorkerConfiguration;
 
 namespace Elysium.WorkerNodeSetting
 {

@@ -126,7 +126,7 @@ namespace Elysium.WorkerNodeSetting
 				new WindowsServiceController(mainDialog.Handle),
 				CreateRegisterAsServiceCallback(mainDialog.Handle),
 				ConfigureCommon,
-				m => mainDialog.OnMandatoryItemNotConfiguredFound(m),
+				mainDialog.OnMandatoryItemNotConfiguredFound,
 				() => mainDialog.PromptSettingValidAsfalisModuleFolder(),
 				m => MessageBox.Show(m, originalTitle, MessageBoxButtons.OKCancel) == DialogResult.OK,
 				m => MessageBox.Show(m, "Information", MessageBoxButtons.OK),

@@ -282,7 +282,6 @@ namespace Elysium.WorkerNodeSetting.View
 			// pageCommon
 			// 
 			this.pageCommon.Controls.Add(this.groupBoxWorkerNode);
-			this.errorProviderListenPort.SetIconAlignment(this.pageCommon, ((System.Windows.Forms.ErrorIconAlignment)(resources.GetObject("pageCommon.IconAlignment"))));
 			resources.ApplyResources(this.pageCommon, "pageCommon");
 			this.pageCommon.Name = "pageCommon";
 			this.pageCommon.UseVisualStyleBackColor = true;
@@ -334,7 +333,6 @@ namespace Elysium.WorkerNodeSetting.View
 			this.pageElysiumComponent.Controls.Add(this.listBoxEnabled);
 			this.pageElysiumComponent.Controls.Add(this.listBoxDisabled);
 			this.pageElysiumComponent.Controls.Add(this.groupBoxAsfalisCommon);
-			this.errorProviderListenPort.SetIconAlignment(this.pageElysiumComponent, ((System.Windows.Forms.ErrorIconAlignment)(resources.GetObject("pageElysiumComponent.IconAlignment"))));
 			resources.ApplyResources(this.pageElysiumComponent, "pageElysiumComponent");
 			this.pageElysiumComponent.Name = "pageElysiumComponent";
 			this.pageElysiumComponent.UseVisualStyleBackColor = true;
@@ -443,7 +441,6 @@ namespace Elysium.WorkerNodeSetting.View
 			// 
 			this.pageAdvancedSetting.Controls.Add(this.groupBoxCommon);
 			this.pageAdvancedSetting.Controls.Add(this.groupBoxCustomComponent);
-			this.errorProviderListenPort.SetIconAlignment(this.pageAdvancedSetting, ((System.Windows.Forms.ErrorIconAlignment)(resources.GetObject("pageAdvancedSetting.IconAlignment"))));
 			resources.ApplyResources(this.pageAdvancedSetting, "pageAdvancedSetting");
 			this.pageAdvancedSetting.Name = "pageAdvancedSetting";
 			this.pageAdvancedSetting.UseVisualStyleBackColor = true;

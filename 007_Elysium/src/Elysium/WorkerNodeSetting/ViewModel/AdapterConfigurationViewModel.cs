@@ -6,7 +6,6 @@ using Elysium.ApplicationBase;
 using Elysium.WorkerNodeSetting.Model;
 using Elysium.WorkerNodeSetting.View;
 using Prop = Elysium.WorkerNodeSetting.Properties;
-using Lang = Elysium.WorkerNode.Language;
 
 namespace Elysium.WorkerNodeSetting.ViewModel
 {
@@ -25,7 +24,7 @@ namespace Elysium.WorkerNodeSetting.ViewModel
                     switch(conf.Type){
                     case Elysium.WorkerNode.ComponentConfigurationDefinitionType.Directory:
                         return new DirectoryCadConfigurationViewModel(conf, lang);
-                    case Elysium.WorkerNode.ComponentConfigurationDefinitionType.FilePath:
+                    case Elysium.WorkerNode.ComponentConfigurationDefinitionType.File:
                         return new FileCadConfigurationViewModel(conf, lang);
                     default:
                         return new StringCadConfigurationViewModel(conf, lang);

@@ -85,7 +85,7 @@ namespace Elysium.WorkerNodeSetting.ViewModel
             // When every node is still in its initial state, the user is told to import settings.
             if (WorkerNodeList.All(wn => wn.Initial))
             {
-                showInfo(Properties.Resources.ImportSuggestion);
+                showInfo(string.Format(Properties.Resources.ImportSuggestion, Parser.XmlFileName));
             }
         }
 
