@@ -33,6 +33,7 @@ namespace Elysium.Tests.Helpers
 		{
 			Settings = settings ?? new SettingsEnvironment();
 			Directory.CreateDirectory(ModuleFolder);
+			Directory.CreateDirectory(Settings.Root.File("custom"));
 			Settings.Set("DefinitionDirectory", Path.GetDirectoryName(Tests.WorkerNodeLibrary.DefinitionTests.DefinitionPath));
 			Settings.Set("ComponentModuleDirectory", ModuleFolder);
 			Settings.Set("CustomComponentDirectory", Settings.Root.File("custom"));
