@@ -344,6 +344,7 @@ namespace Elysium.WorkerNodeSetting.ViewModel
                 _mappedDriveLetter = workerConfiguration.MappedDriveLetter,
                 _mappedDriveUncPath = workerConfiguration.MappedDriveUncPath,
                 _mappedUserName = workerConfiguration.MappedUserName,
+                aesPassword = new AesPassword { EncryptedPassword = workerConfiguration.MappedUserPassword, Key = workerConfiguration.MappedUserPasswordKey, IV = workerConfiguration.MappedUserPasswordIv },
             };
         }
 
