@@ -7,7 +7,7 @@ namespace Elysium.Canvas
         /// <summary>
         /// 設定内容
         /// </summary>
-        private IniParser.IniData iniData;
+        private IniParser.Model.IniData iniData;
         private string contents;
         private readonly string sectionNameScenario = "Scenario";
         private readonly string keyNameMemo = "Memo";

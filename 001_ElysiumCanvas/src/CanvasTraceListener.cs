@@ -26,8 +26,8 @@ namespace Elysium.Canvas
 		{
 			this._configuration = configuration;
 			this._sessionId = sessionId;
-			// The connection given here is not stored in Connection, so Log returns early until
-			// Connection is also assigned.
+			// Log publishes through this connection.
+			this.Connection = connection;
 			this._channel = connection.CreateModel();
 		}
 
@@ -40,8 +40,8 @@ namespace Elysium.Canvas
 
 		public override void Write(string message)
 		{
-			// Plain Write calls go through the base overload with an empty category.
-			Write(message, "");
+			// Plain Write calls are published as information entries without an event id.
+			Log(System.Diagnostics.TraceEventType.Information, message, "C", this._sessionId, 0, DateTime.Now);
 		}
 
 		public override void WriteLine(string message)

@@ -90,11 +90,11 @@ namespace Elysium.Canvas
 		{
 			EnsureSubscription();
 
-			IBasicProperties replyProps = m_model.CreateBasicProperties();
+			IBasicProperties replyProps = Model.CreateBasicProperties();
 			replyProps.CorrelationId = Guid.NewGuid().ToString();
 			// Replies go to the subscription queue created by EnsureSubscription, which must run
 			// first.
-			replyProps.ReplyTo = m_subscription.QueueName;
+			replyProps.ReplyTo = Subscription.QueueName;
 
 			replyProps.Headers = new Dictionary<string, object>
 			{

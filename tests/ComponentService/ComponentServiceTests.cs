@@ -9,7 +9,6 @@ using Elysium.Component.Service;
 using Elysium.Tests.Helpers;
 using Elysium.WorkerNode;
 using Xunit;
-using static Elysium.Tests.WorkerNodeLibrary.LaunchAndStatusTests;
 
 namespace Elysium.Tests.ComponentService
 {
@@ -132,7 +131,7 @@ namespace Elysium.Tests.ComponentService
 				int first = WorkerNodeStandIn.FreePort(), second = WorkerNodeStandIn.FreePort();
 				settings.WriteServiceConfig(Drive, first, second);
 				service.Start();
-				Assert.True(WaitFor(() => Running(first) && Running(second)));
+				Assert.True(Wait.For(() => Running(first) && Running(second)));
 				// OnStart checks the nodes every 5 s; give it one round to see them running.
 				Thread.Sleep(6000);
 				Assert.StartsWith("Z: ", service.Mounts);

@@ -5,7 +5,6 @@ using System.Xml;
 using Elysium.Tests.Helpers;
 using Elysium.WorkerNode;
 using Xunit;
-using static Elysium.Tests.WorkerNodeLibrary.LaunchAndStatusTests;
 
 namespace Elysium.Tests.WorkerLauncher
 {
@@ -26,19 +25,19 @@ namespace Elysium.Tests.WorkerLauncher
 				{
 					Assert.Equal(0, install.Run("/Mode=start /WorkerNum=2", out output));
 					Assert.Contains("[window closed]", output);
-					Assert.True(WaitFor(() => Running(first) && Running(second)));
+					Assert.True(Wait.For(() => Running(first) && Running(second)));
 					Assert.Equal(0, install.Run("/Mode=stop /ListenPort=" + first, out output));
-					Assert.True(WaitFor(() => !Running(first)));
+					Assert.True(Wait.For(() => !Running(first)));
 					Assert.True(Running(second));
 					Assert.Equal(0, install.Run("/Mode=start /ListenPort=" + first, out output));
-					Assert.True(WaitFor(() => Running(first)));
+					Assert.True(Wait.For(() => Running(first)));
 					Assert.True(File.Exists(Path.Combine(settings.Folder(), "log", "worker_node_" + first + ".log")));
 				}
 				finally
 				{
 					Assert.Equal(0, install.Run("/Mode=stop", out output));
 				}
-				Assert.True(WaitFor(() => !Running(first) && !Running(second)));
+				Assert.True(Wait.For(() => !Running(first) && !Running(second)));
 			}
 		}
 
@@ -54,9 +53,9 @@ namespace Elysium.Tests.WorkerLauncher
 				string output;
 				Assert.Equal(0, install.Run("/Mode=start", out output));
 				Assert.Contains("/bin/start-worker.bat", output);
-				Assert.True(WaitFor(() => Running(port)));
+				Assert.True(Wait.For(() => Running(port)));
 				Assert.Equal(0, install.Run("/Mode=stop", out output));
-				Assert.True(WaitFor(() => !Running(port)));
+				Assert.True(Wait.For(() => !Running(port)));
 			}
 		}
 

@@ -12,15 +12,6 @@ namespace Elysium.Tests.WorkerNodeLibrary
 {
 	public class LaunchAndStatusTests
 	{
-		public static bool WaitFor(Func<bool> condition)
-		{
-			for (var i = 0; i < 100 && !condition(); i++)
-			{
-				Thread.Sleep(100);
-			}
-			return condition();
-		}
-
 		[Fact]
 		public void WorkerLauncherStartsEveryNodeOfTheSettingsAndStopsThem()
 		{
@@ -35,19 +26,19 @@ namespace Elysium.Tests.WorkerNodeLibrary
 				try
 				{
 					launcher.StartAll();
-					Assert.True(WaitFor(() => firstStatus.RunAsync().Result && secondStatus.RunAsync().Result));
+					Assert.True(Wait.For(() => firstStatus.RunAsync().Result && secondStatus.RunAsync().Result));
 					launcher.Stop(first);
-					Assert.True(WaitFor(() => !firstStatus.RunAsync().Result));
+					Assert.True(Wait.For(() => !firstStatus.RunAsync().Result));
 					Assert.True(secondStatus.RunAsync().Result);
 					Assert.True(File.Exists(settings.Root.File("logs/worker_node_" + second + ".log")));
 					launcher.Start(first);
-					Assert.True(WaitFor(() => firstStatus.RunAsync().Result));
+					Assert.True(Wait.For(() => firstStatus.RunAsync().Result));
 				}
 				finally
 				{
 					launcher.StopAll(new[] { first, second });
 				}
-				Assert.True(WaitFor(() => !firstStatus.RunAsync().Result && !secondStatus.RunAsync().Result));
+				Assert.True(Wait.For(() => !firstStatus.RunAsync().Result && !secondStatus.RunAsync().Result));
 			}
 		}
 

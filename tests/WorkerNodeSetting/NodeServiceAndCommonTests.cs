@@ -8,7 +8,6 @@ using Elysium.WorkerNodeSetting;
 using Elysium.WorkerNodeSetting.Model;
 using Elysium.WorkerNodeSetting.ViewModel;
 using Xunit;
-using static Elysium.Tests.WorkerNodeLibrary.LaunchAndStatusTests;
 
 namespace Elysium.Tests.WorkerNodeSetting
 {
@@ -36,6 +35,7 @@ namespace Elysium.Tests.WorkerNodeSetting
 			{
 				var port = WorkerNodeStandIn.FreePort();
 				settings.WriteServiceConfig(@"bind_address=""127.0.0.1""", port);
+				settings.Set("LogDirectory", settings.Root.File("logs"), "WorkerNode");
 				var statusBar = new StatusBarViewModel();
 				var errors = new List<string>();
 				var controller = new WorkerNodeController(statusBar,
@@ -45,11 +45,11 @@ namespace Elysium.Tests.WorkerNodeSetting
 				try
 				{
 					controller.StartAsync(status);
-					Assert.True(WaitFor(() => status.IsRunning));
-					Assert.True(WaitFor(() => statusBar.Text == "WorkerNode has started successfully."));
+					Assert.True(Wait.For(() => status.IsRunning));
+					Assert.True(Wait.For(() => statusBar.Text == "WorkerNode has started successfully."));
 					controller.StopAsync(status);
-					Assert.True(WaitFor(() => status.IsStopped));
-					Assert.True(WaitFor(() => statusBar.Text == "WorkerNode has stopped successfully."));
+					Assert.True(Wait.For(() => status.IsStopped));
+					Assert.True(Wait.For(() => statusBar.Text == "WorkerNode has stopped successfully."));
 					Assert.Empty(errors);
 				}
 				finally
@@ -77,7 +77,7 @@ namespace Elysium.Tests.WorkerNodeSetting
 				program.ConfigureCommon = common => { common.LogViewerPath = viewer; common.OkCommandViewModel.Command.Execute(null); };
 				viewModel.OnClickCommonConfiguration();
 				viewModel.OpenSelectedWorkerNodeLog();
-				Assert.True(WaitFor(() => File.Exists(program.Settings.Root.File("viewed.txt"))));
+				Assert.True(Wait.For(() => File.Exists(program.Settings.Root.File("viewed.txt"))));
 				Assert.Equal(program.Settings.Root.File("logs/worker_node_43001.log"), File.ReadAllText(program.Settings.Root.File("viewed.txt")).Trim());
 			}
 		}
@@ -180,7 +180,7 @@ namespace Elysium.Tests.WorkerNodeSetting
 				Assert.Equal(1, failures);
 				var notices = temp.Script("notices", "touch \"$(dirname \"$0\")/opened\"");
 				new AboutDialogViewModel("p", "b", "c", notices, () => failures++).OnClickLicenseNotation.Execute(null);
-				Assert.True(WaitFor(() => File.Exists(temp.File("opened"))));
+				Assert.True(Wait.For(() => File.Exists(temp.File("opened"))));
 				Assert.Equal(1, failures);
 			}
 		}
