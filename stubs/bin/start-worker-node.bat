@@ -31,22 +31,33 @@ def read_config(path):
 def running(port):
     try:
         with open(pid_file(port)) as f:
-            pid = int(f.read())
-        os.kill(pid, 0)
-        return pid
+            text = f.read()
+        if not text:
+            # Being started by another worker of the same node.
+            return time.time() - os.path.getmtime(pid_file(port)) < 5
+        os.kill(int(text), 0)
+        return True
     except (OSError, ValueError):
-        return None
+        return False
 
 
 def start(port, tls):
+    """Starts the node on the port; None when the node runs already (the pid file is taken)."""
     os.makedirs(STATE, exist_ok=True)
+    try:
+        claim = os.open(pid_file(port), os.O_CREAT | os.O_EXCL | os.O_WRONLY)
+    except FileExistsError:
+        if running(port):
+            return None
+        os.remove(pid_file(port))
+        return start(port, tls)
     log_dir = os.environ.get("ELY_CANVAS_LOG_DIR") or STATE
     os.makedirs(log_dir, exist_ok=True)
     log = open(os.path.join(log_dir, "worker_node_%d.log" % port), "a")
     node = subprocess.Popen([sys.executable, os.path.join(HERE, "worker-node-standin.py"), str(port)] + tls,
                             stdout=log, stderr=log, start_new_session=True)
-    with open(pid_file(port), "w") as f:
-        f.write(str(node.pid))
+    os.write(claim, str(node.pid).encode())
+    os.close(claim)
     return node
 
 
@@ -75,14 +86,15 @@ def run(config_path, mode, port):
     quiet = os.open(os.devnull, os.O_RDWR)
     os.dup2(quiet, 1)
     os.dup2(quiet, 2)
-    if port is not None and running(port):
-        # One more worker on a running node (WorkerNum > 1): it lives as long as the node.
-        while running(port):
-            time.sleep(0.5)
-        return 0
     nodes = [start(p, tls) for p in ([port] if port is not None else ports)]
+    for p, node in zip([port] if port is not None else ports, nodes):
+        if node is None:
+            # One more worker on a running node (WorkerNum > 1): it lives as long as the node.
+            while running(p):
+                time.sleep(0.5)
     for node in nodes:
-        node.wait()
+        if node is not None:
+            node.wait()
     return 0
 
 
