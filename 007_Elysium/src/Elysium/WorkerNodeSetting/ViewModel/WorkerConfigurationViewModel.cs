@@ -323,8 +323,7 @@ namespace Elysium.WorkerNodeSetting.ViewModel
         }
 
         /// <summary>
-        /// Builds the dialog state from a stored configuration; the password is not loaded here, so
-        /// aesPassword stays null until Encrypt is called.
+        /// Builds the dialog state from a stored configuration, its encrypted password included.
         /// </summary>
         public static WorkerConfigurationViewModel Create(IWorkerConfiguration workerConfiguration, string logViewerPath)
         {
