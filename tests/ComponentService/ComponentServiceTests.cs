@@ -25,15 +25,7 @@ namespace Elysium.Tests.ComponentService
 
 			public ServiceFolder(string workerLauncher = null)
 			{
-				foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => f.EndsWith(".dll") || f.EndsWith(".exe")))
-				{
-					File.Copy(file, Folder.File(Path.GetFileName(file)));
-				}
-				foreach (var script in new[] { "cmd", "net", "check-worker-node-status.bat" })
-				{
-					File.Copy(WorkerNodeStandIn.Stub(script), Folder.File(script));
-					Process.Start("chmod", "+x \"" + Folder.File(script) + "\"").WaitForExit();
-				}
+				Folder.CopyPrograms("", "cmd", "net", "check-worker-node-status.bat");
 				if (workerLauncher != null)
 				{
 					File.Delete(Folder.File("WorkerLauncher.exe"));
