@@ -89,7 +89,7 @@ namespace Elysium.Tests.WorkerLauncher
 				Assert.Contains("43002:enf2catv5", services);
 				Assert.DoesNotContain("43001:enf2catv5", services);
 				Assert.Equal(0, install.Run("/Mode=disable /ServiceId=nx2enf", out output));
-				Assert.DoesNotContain(Services(path), s => s.EndsWith(":nx2enf"));
+				Assert.DoesNotContain(Services(path), s => s.Contains(":nx2enf"));
 			}
 		}
 
@@ -131,7 +131,7 @@ namespace Elysium.Tests.WorkerLauncher
 			doc.Load(path);
 			return doc.SelectNodes("/ConfigInfo/ServiceGroupList/ServiceGroup").Cast<XmlElement>()
 				.SelectMany(g => g.SelectNodes("ServiceGroup/ServiceList/Service").Cast<XmlElement>()
-					.Select(s => g.GetAttribute("listen_port") + ":" + s.GetAttribute("id")))
+					.Select(s => g.GetAttribute("listen_port") + ":" + s.GetAttribute("id") + (s.GetAttribute("enabled") == "false" ? ":disabled" : "")))
 				.ToArray();
 		}
 	}

@@ -181,6 +181,9 @@ namespace Elysium.WorkerLauncher.ViewModel
                     {
                         if (isEnable)
                         {
+                            var service = foundComponent.ServiceList.Find(s => s.Id == serviceId);
+                            foundComponent.UseWriter |= service.IsWriter;
+                            foundComponent.UseReader |= service.IsReader;
                             targetSlaveNode.EnableAsfalisComponent(foundComponent);
                         }
                         else
