@@ -957,7 +957,7 @@ namespace Elysium.WorkerNodeSetting.View
 				var dialog = new OpenFileDialog() { InitialDirectory = initialConfig.ConfigFolder };
 				if (dialog.ShowDialog() == DialogResult.OK)
 				{
-					if(MessageBox.Show(Resources.ImportConfirmation, this.Text, MessageBoxButtons.OKCancel) == DialogResult.OK)
+					if(MessageBox.Show(string.Format(Resources.ImportConfirmation, dialog.FileName), this.Text, MessageBoxButtons.OKCancel) == DialogResult.OK)
 					{
 						Console.Write(dialog.FileName);
 						this.mainDialogViewModel.Import(dialog.FileName, false);
@@ -1464,13 +1464,16 @@ namespace Elysium.WorkerNodeSetting.View
 
 		/// <summary>
 		/// The list is rebuilt from scratch and the first node is selected, which raises
-		/// AfterSelect and rebinds the editing controls to that node.
+		/// AfterSelect and rebinds the editing controls to that node. The selection is cleared
+		/// first, so that removing the old nodes selects none of them, and the first node is
+		/// selected before the tree takes focus, which could otherwise select a removed node.
 		/// </summary>
 		private void ResetWorkerNodeList(IEnumerable<WorkerNodeViewModel> workerNodeList)
 		{
 			var listNode = NodeListNode;
 			if (listNode != null)
 			{
+				this.treeViewNode.SelectedNode = null;
 				listNode.Nodes.Clear();
 				
 				foreach (var workerNode in workerNodeList)
@@ -1479,11 +1482,11 @@ namespace Elysium.WorkerNodeSetting.View
 				}
 
 				this.treeViewNode.ExpandAll();
-				this.treeViewNode.Focus();
 				if (listNode.Nodes.Count > 0)
 				{
 					this.treeViewNode.SelectedNode = listNode.Nodes[0];
 				}
+				this.treeViewNode.Focus();
 			}
 		}
 
@@ -1519,6 +1522,19 @@ namespace Elysium.WorkerNodeSetting.View
 			this.mainDialogViewModel.MakeEdited();
 		}
 
+		/// <summary>
+		/// Bindings of the node shown before stop moving values either way, so that they touch
+		/// that node no more even where clearing them leaves them attached to the control.
+		/// </summary>
+		private static void StopBindings(Control control)
+		{
+			foreach (Binding binding in control.DataBindings)
+			{
+				binding.DataSourceUpdateMode = DataSourceUpdateMode.Never;
+				binding.ControlUpdateMode = ControlUpdateMode.Never;
+			}
+		}
+
 		private void ResetBindingsToWorkerNode(WorkerNodeViewModel workerNode)
 		{
 			if (workerNode == null)
@@ -1541,11 +1557,13 @@ namespace Elysium.WorkerNodeSetting.View
 				// switching nodes neither marks the settings as edited nor stacks duplicate
 				// handlers.
 				tb.TextChanged -= MakeEditedHandler;
+				StopBindings(tb);
 				tb.DataBindings.Clear();
 				
 				// The flag starts false so that the TextChanged raised while the binding first
-				// fills the box is not counted as a user edit; it only turns true once a binding
-				// for this box has completed.
+				// fills the box is not counted as a user edit; it turns true once a binding for
+				// this box has completed, or right after binding when the binding is live, since
+				// the box was then filled while the handler was detached.
 				if(controlInitialized.ContainsKey(tb) == false) controlInitialized.Add(tb, false);
 				// OnValidation pushes the text to the view model only after the Validating handler
 				// accepts it, so an out-of-range port never reaches the worker node.
@@ -1559,6 +1577,7 @@ namespace Elysium.WorkerNodeSetting.View
 						}
 					}
 				};
+				if (tb.DataBindings["Text"].IsBinding) controlInitialized[tb] = true;
 
 				tb.TextChanged += MakeEditedHandler;
 			}
@@ -1576,6 +1595,7 @@ namespace Elysium.WorkerNodeSetting.View
 
 				tb.TextChanged -= MakeEditedHandler;
 				
+				StopBindings(tb);
 				tb.DataBindings.Clear();
 				if(controlInitialized.ContainsKey(tb) == false) controlInitialized.Add(tb, false);
 				tb.DataBindings.Add("Text", workerNode, attr, true, DataSourceUpdateMode.OnValidation).BindingComplete += (sender, target) =>
@@ -1588,6 +1608,7 @@ namespace Elysium.WorkerNodeSetting.View
 						}
 					}
 				};
+				if (tb.DataBindings["Text"].IsBinding) controlInitialized[tb] = true;
 				
 				tb.TextChanged += MakeEditedHandler;
 			}
@@ -1738,7 +1759,7 @@ namespace Elysium.WorkerNodeSetting.View
 		internal void PromptSettingValidAsfalisModuleFolder()
 		{
 			if (MessageBox.Show(
-					Elysium.WorkerNodeSetting.Properties.Resources.AsfalisModuleFolderNotFound + Environment.NewLine +
+					string.Format(Elysium.WorkerNodeSetting.Properties.Resources.AsfalisModuleFolderNotFound, Elysium.WorkerNodeSetting.Properties.Resources.SetAsfalisModule) + Environment.NewLine +
 					Environment.NewLine +
 					Elysium.WorkerNodeSetting.Properties.Resources.SetAsfalisModule, this.Text, MessageBoxButtons.YesNo,
 					MessageBoxIcon.Hand) == DialogResult.Yes)
