@@ -313,8 +313,8 @@ namespace Elysium.Canvas
 				var fileName = Path.GetFileName(file);
                 if (fileName != null)
                 {
-                    // Top-level files overwrite existing ones, but DirectoryCopy does not
-                    // overwrite and throws on an existing file.
+                    // Top-level files overwrite existing ones, as DirectoryCopy does for the files
+                    // of the subfolders.
                     File.Copy(file, Path.Combine(targetDirectory, fileName), true);
                 }
 			}
@@ -343,8 +343,8 @@ namespace Elysium.Canvas
 			foreach (FileInfo file in dir.GetFiles())
 			{
 				string tempPath = Path.Combine(destDirName, file.Name);
-				// Throws IOException if the destination file already exists.
-				file.CopyTo(tempPath, false);
+				// An existing destination file is overwritten, as at the top level.
+				file.CopyTo(tempPath, true);
 			}
 
 			foreach (DirectoryInfo subdir in dir.GetDirectories())

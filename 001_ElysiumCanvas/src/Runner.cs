@@ -231,8 +231,7 @@ class Elysium::Canvas::Session
       enf_loaded = false
       counter = 0
       while !enf_loaded
-        server_session.enf_loaded?
-        enf_loaded = true
+        enf_loaded = server_session.enf_loaded?
         counter += 1
         sleep 0.1
         if counter > 100

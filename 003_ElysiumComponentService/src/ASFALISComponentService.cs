@@ -173,7 +173,7 @@ namespace Elysium.Component.Service
 
         private static bool MountSharedDrive(DriveMountSetting dms)
         {
-            var p = new Process();
+            using var p = new Process();
             p.StartInfo = new ProcessStartInfo
             {
                 FileName = Environment.GetEnvironmentVariable("ComSpec"),
@@ -193,7 +193,7 @@ namespace Elysium.Component.Service
 
         private static void UnmountSharedDrive(DriveMountSetting dms)
         {
-            var p = new Process();
+            using var p = new Process();
             p.StartInfo = new ProcessStartInfo
             {
                 FileName = Environment.GetEnvironmentVariable("ComSpec"),
@@ -205,7 +205,7 @@ namespace Elysium.Component.Service
 
         private static void InvokeWorkerLauncher(string arguments = "")
         {
-            var p = new Process();
+            using var p = new Process();
             p.StartInfo.FileName = WorkerLauncherExe();
             p.StartInfo.Arguments = arguments;
             p.Start();

@@ -36,7 +36,7 @@ namespace Elysium.Component.Service
         // The status check command exits with 0 when the worker node process for the given port is running.
         private bool EqualProcessStatus(string listenPort, bool expectedStatus)
         {
-            var p = new Process();
+            using var p = new Process();
             p.StartInfo = new ProcessStartInfo
             {
                 FileName = StatusCheckCommand(),
@@ -69,15 +69,16 @@ namespace Elysium.Component.Service
         // Example: "...\\ruby.exe" ".../env/factory/core/pool/start-slave-node" 5559 start ...
         private static int GetProcessId(string port)
         {
-            var searcher = new ManagementObjectSearcher();
+            using var searcher = new ManagementObjectSearcher();
             foreach (var p in Process.GetProcessesByName("ruby"))
             {
                 searcher.Query.QueryString = "SELECT * FROM Win32_Process WHERE ProcessId = " + p.Id;
-                foreach (var item in searcher.Get())
+                using var items = searcher.Get();
+                foreach (var item in items)
                 {
                     // The space after the port keeps "5559" from matching a command line for port
-                    // 55590.
-                    if (Regex.IsMatch(((ManagementObject)item)["CommandLine"].ToString(), "start-slave-node\" " + port + " start"))
+                    // 55590. A command line the service cannot read is null and matches nothing.
+                    if (Regex.IsMatch(((ManagementObject)item)["CommandLine"]?.ToString() ?? "", "start-slave-node\" " + port + " start"))
                     {
                         return p.Id;
                     }

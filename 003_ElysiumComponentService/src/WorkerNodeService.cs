@@ -125,9 +125,10 @@ namespace Elysium.Component.Service
             {
                 Logger.Error("timeout to launch WorkerNode Service");
                 Logger.Warn("start killing process for WorkerNode Service");
-                // No KillAll is issued here, unlike in OnStop. This only waits for the nodes to go
-                // away. A true result means none remain, which is why that branch logs the finish.
-                if (!this.nodeProcessMonitor.WaitUntilNoNodeRunning(
+                this.nodeProcessMonitor.KillAll();
+                // After KillAll, a true result means no node remains, which is why that branch
+                // logs the finish.
+                if (this.nodeProcessMonitor.WaitUntilNoNodeRunning(
                     this.Config.TimeoutForKilling,
                     this.Config.DurationForKilling
                 ))
@@ -214,7 +215,7 @@ namespace Elysium.Component.Service
                 this.nodeProcessMonitor.KillAll();
                 // After KillAll, a true result means no node remains. That is why the true branch
                 // reports the kill as finished.
-                if (!this.nodeProcessMonitor.WaitUntilNoNodeRunning(
+                if (this.nodeProcessMonitor.WaitUntilNoNodeRunning(
                     this.Config.TimeoutForKilling,
                     this.Config.DurationForKilling
                 ))

@@ -32,7 +32,8 @@ namespace Elysium.JalsatoRemote.Client
         public async Task DeleteComponentAsync(string componentUuid)
         {
             var request = new DeleteComponentRequest(componentUuid);
-            await PostAsync("delete_component", request);
+            var response = await PostAsync("delete_component", request);
+            if (!response.Result) throw new HttpRequestException(response.Message);
         }
         public async Task<bool> CheckAccessibilityAsync(string filePath)
         {
@@ -48,7 +49,8 @@ namespace Elysium.JalsatoRemote.Client
         public async Task TerminateAsync(string[] componentUuids)
         {
             var request = new TerminateRequest(componentUuids);
-            await PostAsync("terminate", request);
+            var response = await PostAsync("terminate", request);
+            if (!response.Result) throw new HttpRequestException(response.Message);
         }
         public async Task<OutputFileResult> OutputFileResultAsync(string componentUuid)
         {
@@ -81,7 +83,8 @@ namespace Elysium.JalsatoRemote.Client
         public async Task FetchWorkAsync(string componentUuid)
         {
             var request = new FetchWorkRequest(componentUuid);
-            await PostAsync("fetch_work", request);
+            var response = await PostAsync("fetch_work", request);
+            if (!response.Result) throw new HttpRequestException(response.Message);
         }
         public async Task<StatusInfo> StatusAsync(string componentUuid)
         {

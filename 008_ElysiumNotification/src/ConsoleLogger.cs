@@ -75,9 +75,9 @@ namespace Elysium.Notification
 			if (ex != null)
 			{
 				LogError(ex.Message);
-				// The stack trace goes through Log directly and gets no date, name or type prefix.
-				// It can be null when the exception was never thrown.
-				Log(ex.StackTrace);
+				// The stack trace goes through Log directly and gets no date, name or type prefix,
+				// but its own newline. It can be null when the exception was never thrown.
+				Log(ex.StackTrace + Environment.NewLine);
 			}
 		}
 

@@ -107,8 +107,13 @@ namespace Elysium.Tests.Canvas
 				}
 				component.CopyTopOutputFileTo(work.File("top"));
 				Assert.Equal(new[] { "part_nx2enf.prt" }, Directory.GetFiles(work.File("top")).Select(Path.GetFileName));
+				var images = Path.Combine(Path.GetDirectoryName(((FileResource)component["outputfile"]).PhysicalPath), "images");
+				Directory.CreateDirectory(images);
+				File.WriteAllText(Path.Combine(images, "view.png"), "png");
+				component.CopyResultTo(work.File("all"));
 				component.CopyResultTo(work.File("all"));
 				Assert.Equal(new[] { "job.log", "part_nx2enf.prt" }, Directory.GetFiles(work.File("all")).Select(Path.GetFileName).OrderBy(n => n));
+				Assert.True(File.Exists(work.File("all/images/view.png")));
 				Assert.Throws<Exception>(() => component.CopyResultTo(null));
 			}
 		}

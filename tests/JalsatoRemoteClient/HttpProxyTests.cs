@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using Elysium.JalsatoRemote.Client;
 using Elysium.Tests.Helpers;
 using Xunit;
@@ -71,6 +72,9 @@ namespace Elysium.Tests.JalsatoRemoteClient
 			Assert.Equal(-1, provider.QueueSizeAsync().Result);
 			Assert.Empty(provider.StaticInfoAsync().Result);
 			Assert.Null(provider.EnqueueAsync(new EnqueueInfo("X", null, null, null, null, null, 0)).Result);
+			Assert.Throws<HttpRequestException>(() => provider.DeleteComponentAsync("id").GetAwaiter().GetResult());
+			Assert.Throws<HttpRequestException>(() => provider.TerminateAsync(new[] { "id" }).GetAwaiter().GetResult());
+			Assert.Throws<HttpRequestException>(() => provider.FetchWorkAsync("id").GetAwaiter().GetResult());
 		}
 
 		[Fact]

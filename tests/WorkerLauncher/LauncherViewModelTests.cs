@@ -117,8 +117,8 @@ namespace Elysium.Tests.WorkerLauncher
 					Assert.Contains("Usage : WorkerLauncher.exe [/Mode] [/ListenPort] [/NoWindow] [/ServiceId] [/?]", output);
 					Assert.Equal(0, install.Run("/ListenPort=abc", out output));
 					Assert.Contains("Bad value for /ListenPort", output);
-					Assert.Equal(0, install.Run("/Mode=restart /NoWindow", out output));
-					Assert.Contains("Unknow mode : restart", output);
+					Assert.Equal(999 % 256, install.Run("/Mode={restart} /NoWindow", out output));
+					Assert.Contains("Unknow mode : {restart}", output);
 					Assert.Contains("[window closed]", output);
 				}
 				Assert.Equal(1, install.Run("/Mode=start", out output));

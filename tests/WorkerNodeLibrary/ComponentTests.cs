@@ -25,6 +25,13 @@ namespace Elysium.Tests.WorkerNodeLibrary
 			Assert.Equal("adapter/catv5/V5R30/enf2catv5", catia.ReaderComponentPath);
 			Assert.True(catia.HasHelpMessages);
 			Assert.False(Adapter(node, "NX12").ReaderSupported);
+			using (var temp = new TempFolder())
+			{
+				// A service without a CAD version, of a CAD listed with labelled versions.
+				var path = temp.File("AsfalisConfig_Setting.xml");
+				File.WriteAllText(path, File.ReadAllText(DefinitionTests.DefinitionPath).Replace(@"cad_version=""NX12"" component_path=""adapter/nx/NX12/nx2enf""", @"cad_version="""" component_path=""adapter/nx/NX12/nx2enf"""));
+				Assert.Equal("NX - NX 12", Adapter(new SlaveNode.SlaveNode(AsfalisConfigSetting.Load(path, "en")), "NX12").DisplayName);
+			}
 
 			Assert.Empty(node.AsfalisSetting.EnabledComponents);
 			node.EnableAsfalisComponent(catia);
@@ -105,6 +112,7 @@ namespace Elysium.Tests.WorkerNodeLibrary
 
 			var optimizer = E3dsConfig.FromSettingUtility(Tuple.Create("simplify", "", "ElybatchConfig_optimizer_Simplify_Tolerance", "0.1"));
 			Assert.Equal(E3dsConfigType.Optimizer, optimizer.Type);
+			Assert.Equal(E3dsConfigType.Reader, E3dsConfig.FromSettingUtility(Tuple.Create("145", "NX12", "ElybatchConfig_READER_Path", "/p")).Type);
 			Assert.Equal("simplify", optimizer.ServiceId);
 			Assert.Equal("", optimizer.CadId);
 			var adapter = E3dsConfig.FromSettingUtility(Tuple.Create("114", "V5R28", "CadInstallDir", "/opt"));

@@ -102,6 +102,20 @@ namespace Elysium.Tests.WorkerNodeLibrary
 			Assert.Equal(Elysium.SlaveNode.SlaveNode.RunStatus.Stopped, node.GetStatus());
 			node.ListenPort = 70000;
 			Assert.Equal(Elysium.SlaveNode.SlaveNode.RunStatus.Stopped, node.GetStatus());
+
+			var ipv6 = new System.Net.Sockets.TcpListener(System.Net.IPAddress.IPv6Loopback, 0);
+			ipv6.Start();
+			System.Environment.SetEnvironmentVariable("ELY_CANVAS_USE_IPV6", "1");
+			try
+			{
+				node.ListenPort = ((System.Net.IPEndPoint)ipv6.LocalEndpoint).Port;
+				Assert.Equal(Elysium.SlaveNode.SlaveNode.RunStatus.Running, node.GetStatus());
+			}
+			finally
+			{
+				System.Environment.SetEnvironmentVariable("ELY_CANVAS_USE_IPV6", null);
+				ipv6.Stop();
+			}
 		}
 	}
 }

@@ -38,6 +38,7 @@ namespace Elysium.Tests.WorkerNodeLibrary
 
 				var copy = temp.File("copy.xml");
 				config.WriteXml(copy);
+				config.WriteXml(copy);
 				var again = ServiceConfig.LoadServiceConfigXml(copy, definition);
 				Assert.Equal(2, again.SlaveNodeList.Count);
 				Assert.Equal("guid-43002", again.SlaveNodeList[1].Guid);

@@ -128,6 +128,7 @@ namespace Elysium.Tests.WorkerNodeSetting
 			using (var program = new SettingProgram())
 			{
 				var viewModel = program.Start();
+				var old = viewModel.WorkerNodeList.Single();
 				var import = program.Settings.Root.File("import.xml");
 				File.WriteAllText(import, SettingsEnvironment.ServiceConfigXml(@"bind_address=""0.0.0.0""", 44001, 44002));
 				Assert.True(viewModel.Import(import));
@@ -136,6 +137,11 @@ namespace Elysium.Tests.WorkerNodeSetting
 				var saved = Parser.Parse(program.ServiceConfigPath);
 				Assert.Equal("0.0.0.0", saved.WorkerConfiguration.BindAddress);
 				Assert.Equal(2, saved.PerPortConfigurations.Count());
+				using (new WorkerNodeStandIn(port: old.ListenPort))
+				{
+					System.Threading.Thread.Sleep(3000);
+					Assert.False(old.WorkerNodeStatus.IsRunning);
+				}
 
 				File.WriteAllText(import, "<NotAConfig />");
 				viewModel.OnDropFile(import);

@@ -47,6 +47,10 @@ namespace Elysium.Tests.WorkerNodeSetting
 					controller.StartAsync(status);
 					Assert.True(Wait.For(() => status.IsRunning));
 					Assert.True(Wait.For(() => statusBar.Text == "WorkerNode has started successfully."));
+					var moved = WorkerNodeStatus.Create(new Communication("127.0.0.1", false, WorkerNodeStandIn.FreePort()));
+					moved.Reset(new Communication("127.0.0.1", false, port));
+					Assert.True(Wait.For(() => moved.IsRunning));
+					moved.StopStatusCheck();
 					controller.StopAsync(status);
 					Assert.True(Wait.For(() => status.IsStopped));
 					Assert.True(Wait.For(() => statusBar.Text == "WorkerNode has stopped successfully."));
@@ -56,6 +60,13 @@ namespace Elysium.Tests.WorkerNodeSetting
 				{
 					status.StopStatusCheck();
 				}
+
+				var noScripts = new WorkerNodeController(statusBar,
+					Elysium.WorkerNode.WorkerLauncher.Create(settings.Root.Path, SettingUtilityWrapper.Load()), errors.Add);
+				noScripts.StartAsync(status);
+				Assert.True(Wait.For(() => errors.Count == 1 && statusBar.Progress == 0));
+				Assert.StartsWith("Failed to start WorkerNode " + port, errors[0]);
+				Assert.Equal("Starting WorkerNode " + port, statusBar.Text);
 			}
 		}
 

@@ -36,6 +36,13 @@ namespace Elysium.ApplicationBase.Controls
         {
             this.Loaded += (e, p) =>
             {
+                // Loaded fires again after the control is reparented; the parts and their
+                // handlers from the first Loaded stay, so they are attached only once.
+                if (this._comboBox != null)
+                {
+                    return;
+                }
+
                 // Template parts exist only after the template is applied, which is why the
                 // lookups run on Loaded and not in the constructor. If the template lacks this
                 // part, _comboBox is null and the next line throws.
@@ -66,8 +73,6 @@ namespace Elysium.ApplicationBase.Controls
                     TextCompositionManager.AddPreviewTextInputHandler(this._textBox, new TextCompositionEventHandler(this.OnPreviewTextInput));
                 }
 
-                // Handlers are attached on every Loaded, and Loaded can fire again after the
-                // control is reparented, so they may be attached more than once.
                 this.PreviewKeyDown += new KeyEventHandler(SearchableComboBox_PreviewKeyDown);
                 this.PreviewKeyUp += new KeyEventHandler(SearchableComboBox_PreviewKeyUp);
 
@@ -600,10 +605,10 @@ namespace Elysium.ApplicationBase.Controls
             var comboBoxItem = selectedItem as ComboBoxItem;
             if (comboBoxItem != null)
             {
-                // Content that is not a string makes this cast throw. Derived controls override
-                // this for items that are not a ComboBoxItem; non-ComboBoxItem items otherwise
-                // count as empty.
-                return (string)comboBoxItem.Content;
+                // Content that is not a string shows as its ToString text. Derived controls
+                // override this for items that are not a ComboBoxItem; non-ComboBoxItem items
+                // otherwise count as empty.
+                return comboBoxItem.Content?.ToString();
             }
 
             return "";

@@ -38,7 +38,7 @@ namespace Elysium.ApplicationBase.Model
       // Writes use the product path without any prefix key.
       string path = CreatePath(_productName, subKey);
 
-      RegistryKey regKey = currentUser
+      using RegistryKey regKey = currentUser
                              ? Registry.CurrentUser.CreateSubKey(path)
                              : Registry.LocalMachine.CreateSubKey(path);
 
@@ -64,7 +64,7 @@ namespace Elysium.ApplicationBase.Model
       {
         // Current user is read first, so a leftover per-user value would shadow the machine value
         // just written.
-        RegistryKey otherSideKey = Registry.CurrentUser.CreateSubKey(path);
+        using RegistryKey otherSideKey = Registry.CurrentUser.CreateSubKey(path);
         if (otherSideKey == null)
         {
           return false;
@@ -90,7 +90,7 @@ namespace Elysium.ApplicationBase.Model
 
     private string GetCurrentUserValueString(string valueKey, string subKey = null)
     {
-      var key = Registry.CurrentUser.OpenSubKey(CreatePath(_productName, subKey));
+      using var key = Registry.CurrentUser.OpenSubKey(CreatePath(_productName, subKey));
       if (key != null)
       {
         var value = key.GetValue(valueKey) as string;
@@ -100,8 +100,8 @@ namespace Elysium.ApplicationBase.Model
         }
       }
 
-      key = Registry.CurrentUser.OpenSubKey(CreateWow6432Path(_productName, subKey));
-      return key != null ? key.GetValue(valueKey) as string : null;
+      using var wowKey = Registry.CurrentUser.OpenSubKey(CreateWow6432Path(_productName, subKey));
+      return wowKey != null ? wowKey.GetValue(valueKey) as string : null;
     }
 
     public string GetLocalMachineProductValueString(string valueKey, string subKey = null, string prefixKey = null)
@@ -115,7 +115,7 @@ namespace Elysium.ApplicationBase.Model
         productName = "ASFALIS DirectTranslator";
       }
 
-      var key = Registry.LocalMachine.OpenSubKey(CreatePath(prefixKey, productName, subKey));
+      using var key = Registry.LocalMachine.OpenSubKey(CreatePath(prefixKey, productName, subKey));
       if (key != null)
       {
         return key.GetValue(valueKey) as string;
@@ -126,16 +126,16 @@ namespace Elysium.ApplicationBase.Model
 
     public string GetLocalMachineCommonValueString(string valueKey, string subKey = null)
     {
-      var key = Registry.LocalMachine.OpenSubKey(CreatePath("Common", subKey));
+      using var key = Registry.LocalMachine.OpenSubKey(CreatePath("Common", subKey));
       if (key != null)
       {
         return key.GetValue(valueKey) as string;
       }
 
-      key = Registry.LocalMachine.OpenSubKey(CreateWow6432Path("Common", subKey));
-      if (key != null)
+      using var wowKey = Registry.LocalMachine.OpenSubKey(CreateWow6432Path("Common", subKey));
+      if (wowKey != null)
       {
-        return key.GetValue(valueKey) as string;
+        return wowKey.GetValue(valueKey) as string;
       }
 
       return null;

@@ -150,7 +150,7 @@ namespace Elysium.SlaveNode
                 var match = Regex.Match(_FullKeyword, fullKeywordPattern, RegexOptions.IgnoreCase);
                 if (match.Success)
                 {
-                    _Type = match.Groups["type"].Value == "writer" ? CadConfigType.Writer : CadConfigType.Reader;
+                    _Type = match.Groups["type"].Value.ToLowerInvariant() == "writer" ? CadConfigType.Writer : CadConfigType.Reader;
                     _Keyword = match.Groups["keyword"].Value;
                 }
                 else

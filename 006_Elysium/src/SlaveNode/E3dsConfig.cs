@@ -179,18 +179,18 @@ namespace Elysium.SlaveNode
             E3dsConfigType type;
             string configKeyword;
 
-            // The match is case-insensitive, but the branches below compare the captured type in
-            // lower case, so "ElybatchConfig_READER_x" falls through to Optimizer.
+            // The match is case-insensitive, and the branches below compare the captured type in
+            // lower case, so "ElybatchConfig_READER_x" is a Reader as well.
             Regex regLmcKeyword = new Regex(fullKeywordPattern, RegexOptions.IgnoreCase);
             Match matchLmcKeyword = regLmcKeyword.Match(keyword);
             if (matchLmcKeyword.Success)
             {
                 // typeとkeywordに分解する
-                if (matchLmcKeyword.Groups["type"].Value == "writer")
+                if (matchLmcKeyword.Groups["type"].Value.ToLowerInvariant() == "writer")
                 {
                     type = E3dsConfigType.Writer;
                 }
-                else if (matchLmcKeyword.Groups["type"].Value == "reader")
+                else if (matchLmcKeyword.Groups["type"].Value.ToLowerInvariant() == "reader")
                 {
                     type = E3dsConfigType.Reader;
                 }

@@ -853,7 +853,9 @@ namespace Elysium.SlaveNode
         public void WriteXml(string path)
         {
             // Must run before the groups are appended, since it creates the declaration, root and
-            // Property block that the groups go under.
+            // Property block that the groups go under. Whatever an earlier write built is dropped
+            // first, so the document gets one declaration and one root on every write.
+            this.xmlDoc.RemoveAll();
             XmlElement elemServerGroupList = this.CreateElemServiceGroupList();
 
             foreach (var slaveNode in this.slaveNodeList)

@@ -157,8 +157,9 @@ namespace Elysium.SlaveNode
             try
             {
                 string hostName = this.GetDrubyHostName();
-                // The socket is IPv4 only, so a connect to "::1" fails and reports Stopped.
-                Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                // The dual-mode socket reaches an IPv4 host as well as "::1", and is closed even
+                // when the connect fails.
+                using Socket s = new Socket(SocketType.Stream, ProtocolType.Tcp);
                 s.Connect(hostName, this.ListenPort);
                 s.Close();
                 this.Status = RunStatus.Running;
@@ -273,9 +274,9 @@ namespace Elysium.SlaveNode
                     // Not support older version of another CAD
                     if (service.ConditionList[0].CadVersion == "")
                     {
-                        // This expects a component whose display name equals CadLabel; if none
-                        // exists, Find returns null and this line throws.
-                        components.Find(comp => comp.DisplayName == service.CadLabel).ServiceList.Add(service);
+                        // This expects a component whose display name equals CadLabel; a CAD listed
+                        // with labelled versions has none, and gets the service by its CadInfoId below.
+                        components.Find(comp => comp.DisplayName == service.CadLabel)?.ServiceList.Add(service);
                     }
 
                     // A single service is added to every version component of its CAD, so it can

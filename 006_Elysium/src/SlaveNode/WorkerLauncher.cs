@@ -18,9 +18,7 @@ namespace Elysium.SlaveNode
         /// </summary>
         public int StartAll()
         {
-#pragma warning disable CA2000
-            var p = CreateProcess("start", null);
-#pragma warning restore CA2000
+            using var p = CreateProcess("start", null);
 
             p.Start();
             p.WaitForExit();
@@ -29,9 +27,7 @@ namespace Elysium.SlaveNode
 
         public int StopAll()
         {
-#pragma warning disable CA2000
-            var p = CreateProcess("stop", null);
-#pragma warning restore CA2000
+            using var p = CreateProcess("stop", null);
 
             p.Start();
             p.WaitForExit();

@@ -42,15 +42,15 @@ namespace Elysium.WorkerNode
 
         public void StartAll()
         {
-            Process.Start(CreateProcessStartInfo("start"));
+            Process.Start(CreateProcessStartInfo("start"))?.Dispose();
         }
         public void Start(int port)
         {
-            Process.Start(CreateProcessStartInfo($"start {port}"));
+            Process.Start(CreateProcessStartInfo($"start {port}"))?.Dispose();
         }
         public void Stop(int port)
         {
-            Process.Start(CreateProcessStartInfo($"stop {port}"));
+            Process.Start(CreateProcessStartInfo($"stop {port}"))?.Dispose();
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace SlaveNodeSetting
 					// well as messages stored as an empty string.
 					if (message != "")
 					{
-						ComponentConfigurationHelp help = new ComponentConfigurationHelp(message);
+						using ComponentConfigurationHelp help = new ComponentConfigurationHelp(message);
 						// ShowDialog blocks, so each message opens only after the previous dialog
 						// is closed.
 						help.ShowDialog();

@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System;
 using System.Windows.Forms;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.IO;
@@ -25,7 +26,7 @@ namespace SlaveNodeSetting
 
         private string canvasInstallDir = "";
         private Dictionary<int, Process> listenPortToProcess = new Dictionary<int, Process>();
-        Queue<Job> jobQueue = new Queue<Job>();
+        ConcurrentQueue<Job> jobQueue = new ConcurrentQueue<Job>();
         private class Job
         {
             public enum JobType
@@ -55,7 +56,7 @@ namespace SlaveNodeSetting
                     {
                     if (jobQueue.Count > 0)
                     {
-                        var job = jobQueue.Dequeue();
+                        jobQueue.TryDequeue(out var job);
                         if (job != null)
                         {
                             // A restart splits the bar: stop fills from 5 to half, start from half
@@ -73,8 +74,10 @@ namespace SlaveNodeSetting
                                 case Job.JobType.Start:
                                     NotifyToStatusBar(Resources.StartingSlaveNode, listenPortStr);
                                     UpdateProgress(offset);
-                                    this.Start(job.SlaveNode, offset, max);
-                                    NotifyToStatusBar(Resources.SlaveNodeStarted, listenPortStr);
+                                    if (this.Start(job.SlaveNode, offset, max))
+                                    {
+                                        NotifyToStatusBar(Resources.SlaveNodeStarted, listenPortStr);
+                                    }
                                     break;
                                 case Job.JobType.Stop:
                                     Stop(job.SlaveNode, listenPortStr, offset, max);
@@ -83,9 +86,12 @@ namespace SlaveNodeSetting
                                     NotifyToStatusBar(Resources.RestartingSlaveNode, listenPortStr);
                                     UpdateProgress(offset);
                                     Stop(job.SlaveNode, listenPortStr, offset, offset2);
-                                    Start(job.SlaveNode, offset2, max);
+                                    var restarted = Start(job.SlaveNode, offset2, max);
                                     UpdateProgress(100);
-                                    NotifyToStatusBar(Resources.SlaveNodeRestarted, listenPortStr);
+                                    if (restarted)
+                                    {
+                                        NotifyToStatusBar(Resources.SlaveNodeRestarted, listenPortStr);
+                                    }
                                     break;
                             }
                             // The bar is reset to 0 after every job, even one that failed or
@@ -161,8 +167,8 @@ namespace SlaveNodeSetting
                 }
             }
             var procToRun = CreateSlaveNodeProcess(slaveNode, "start");
-            // The process is recorded before Start, so if Start throws, the never-started entry
-            // stays under that port.
+            // The process is recorded before Start; if Start throws or returns false, the
+            // never-started entry is removed again.
             listenPortToProcess.Add(slaveNode.ListenPort, procToRun);
             try
             {
@@ -170,9 +176,11 @@ namespace SlaveNodeSetting
                 {
                     return WatiUntil(() => slaveNode.GetStatus() == Elysium.SlaveNode.SlaveNode.RunStatus.Running, 10, progressOffset, progressMax);
                 }
+                listenPortToProcess.Remove(slaveNode.ListenPort);
             }
             catch (Exception e)
             {
+                listenPortToProcess.Remove(slaveNode.ListenPort);
                 MessageBox.Show(procToRun.StartInfo.FileName + " " + procToRun.StartInfo.Arguments + System.Environment.NewLine + e.Message);
             }
             return false;
@@ -191,14 +199,14 @@ namespace SlaveNodeSetting
             NotifyToStatusBar(Resources.StoppingSlaveNode, listenPort);
             UpdateProgress(progressOffset);
 
-            var p = CreateSlaveNodeProcess(slaveNode, "stop");
+            using var p = CreateSlaveNodeProcess(slaveNode, "stop");
 
             try
             {
                 p.Start();
                 // Finished once the tracked start process for this port is gone or has exited and
                 // the stop command has exited, or after 10 seconds.
-                WatiUntil(() => {
+                var stopped = WatiUntil(() => {
                     Process proc;
                     if (listenPortToProcess.TryGetValue(slaveNode.ListenPort, out proc) == false || proc.HasExited)
                     {
@@ -207,7 +215,10 @@ namespace SlaveNodeSetting
                     return false;
                 }, 10, progressOffset, progressMax);
 
-                NotifyToStatusBar(Resources.SlaveNodeHasStopped, listenPort);
+                if (stopped)
+                {
+                    NotifyToStatusBar(Resources.SlaveNodeHasStopped, listenPort);
+                }
             }
             catch (Exception e)
             {

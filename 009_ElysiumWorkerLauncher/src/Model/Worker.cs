@@ -94,10 +94,12 @@ namespace Elysium.WorkerLauncher.Model
                 }
 
                 psinfo.WindowStyle = ProcessWindowStyle.Minimized;
-                var p = Process.Start(psinfo);
                 // HasExited is read once, straight after the start. A script that ends later still
                 // counts as a success.
-                results.Add(p != null && !p.HasExited);
+                using (var p = Process.Start(psinfo))
+                {
+                    results.Add(p != null && !p.HasExited);
+                }
             }
 
             return results.All(result => result);
@@ -153,8 +155,10 @@ namespace Elysium.WorkerLauncher.Model
             }
 
             psinfo.WindowStyle = ProcessWindowStyle.Minimized;
-            var p = Process.Start(psinfo);
-            return p != null && !p.HasExited;
+            using (var p = Process.Start(psinfo))
+            {
+                return p != null && !p.HasExited;
+            }
         }
 
         private void SetDirectoryAsEnv(ProcessStartInfo psinfo, string logDirectory)

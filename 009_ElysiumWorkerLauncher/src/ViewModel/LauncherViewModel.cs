@@ -53,9 +53,9 @@ namespace Elysium.WorkerLauncher.ViewModel
 
         private void AddMessage(string format, params object[] args)
         {
-            // The text always goes through string.Format, even with no arguments, so any brace in
-            // it is parsed as a placeholder.
-            string text = string.Format(format, args);
+            // The text goes through string.Format only when there are arguments, so a brace in a
+            // plain message (a path, a mode, a stack trace) is kept as it is.
+            string text = args.Length == 0 ? format : string.Format(format, args);
             Message = Message + text + System.Environment.NewLine;
             // Message has a private setter that raises nothing, so every append must notify the
             // binding by hand.
@@ -79,7 +79,7 @@ namespace Elysium.WorkerLauncher.ViewModel
                 }
 
                 // Each known mode closes the window only on success, so a failure message stays on
-                // screen. An unknown mode leaves ErrorCode at 0.
+                // screen. An unknown mode sets ErrorCode to UnknownError.
                 switch (option.Mode)
                 {
                     case "start":
@@ -112,6 +112,7 @@ namespace Elysium.WorkerLauncher.ViewModel
                         break;
                     default:
                         AddMessage("Unknow mode : " + option.Mode);
+                        ErrorCode = Error.UnknownError;
                         break;
                 }
 

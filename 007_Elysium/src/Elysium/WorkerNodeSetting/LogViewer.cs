@@ -31,14 +31,14 @@ namespace Elysium.WorkerNodeSetting
 			};
 
 			// A stale or empty viewer path would make Process.Start fail, so only an existing file
-			// is used.
+			// is used; otherwise the shipped default viewer is.
 			if (File.Exists(settings.LogViewer))
 			{
 				psi.FileName = settings.LogViewer;
 			}
 			else
 			{
-				psi.FileName = Settings.Default.LogViewer;
+				psi.FileName = (string)settings.Properties["LogViewer"].DefaultValue;
 			}
 
 			// Quoted so a log path containing spaces reaches the viewer as one argument.

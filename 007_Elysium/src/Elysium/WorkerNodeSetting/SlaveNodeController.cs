@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Elysium.WorkerNodeSetting.Properties;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -17,7 +18,7 @@ namespace Elysium.WorkerNodeSetting
         private readonly StatusBarViewModel statusBar;
         private readonly Action<string> showError;
         private readonly Dictionary<int, Process> listenPortToProcess = new Dictionary<int, Process>();
-        private readonly Queue<Job> jobQueue = new Queue<Job>();
+        private readonly ConcurrentQueue<Job> jobQueue = new ConcurrentQueue<Job>();
 
         private static readonly int maximum = 100;
         private class Job
@@ -46,10 +47,10 @@ namespace Elysium.WorkerNodeSetting
                     try
                     {
                         // The queue is filled from StartAsync and StopAsync on the caller's thread
-                        // and drained here with no lock.
+                        // and drained here; a ConcurrentQueue keeps both sides safe.
                         if(this.jobQueue.Count > 0)
                         {
-                            Job job = this.jobQueue.Dequeue();
+                            this.jobQueue.TryDequeue(out Job job);
                             if(job != null)
                             {
                                 // With maximum at 100 the bar starts at 5 (100 / 20) and runs up
@@ -66,9 +67,11 @@ namespace Elysium.WorkerNodeSetting
                                     //処理中プログレスバー初期化（5%）
                                         this.UpdateProgress(offset);
                                     //起動
-                                    this.Start(job.SlaveNode, offset, progressMax);//起動
+                                    if (this.Start(job.SlaveNode, offset, progressMax))//起動
+                                    {
                                     //Slave Node起動完了通知
                                         this.NotifyToStatusBar(Resources.SlaveNodeStarted, port);
+                                    }
                                     break;
                                 case Job.JobType.Stop:
                                     this.Stop(job.SlaveNode, port, offset, progressMax); 
@@ -113,6 +116,7 @@ namespace Elysium.WorkerNodeSetting
             }
             removeTargetPorts.ForEach((port) =>
             {
+                this.listenPortToProcess[port].Dispose();
                 this.listenPortToProcess.Remove(port);
             });
             
@@ -121,6 +125,7 @@ namespace Elysium.WorkerNodeSetting
             {
                 if (listenPortToProcess[slaveNode.ListenPort].HasExited)
                 {
+                    listenPortToProcess[slaveNode.ListenPort].Dispose();
                     listenPortToProcess.Remove(slaveNode.ListenPort);
                 }
                 else
@@ -132,8 +137,8 @@ namespace Elysium.WorkerNodeSetting
 
             //Slave Nodeの起動プロセスを生成
             var process = launcher.CreateStartProcess(slaveNode.ListenPort);
-            // The process is recorded before Start is called, so Stop can see it even if the start
-            // fails or times out.
+            // The process is recorded before Start is called, so Stop can see it while it starts or
+            // after a timeout; a process that never started is dropped again.
             listenPortToProcess.Add(slaveNode.ListenPort, process);
             //Slave Nodeを起動する
             try
@@ -143,10 +148,12 @@ namespace Elysium.WorkerNodeSetting
                     //一定時間内に起動したら成功
                     return WaitUntil(() => slaveNode.IsRunning, 10, progressOffset, progressMax);
                 }
+                listenPortToProcess.Remove(slaveNode.ListenPort);
                 return false;
             }
             catch(Exception exception)
             {
+                listenPortToProcess.Remove(slaveNode.ListenPort);
                 showError.Invoke( string.Format("{0} {1}{2}{3}", process.StartInfo.FileName, process.StartInfo.Arguments, Environment.NewLine, exception));
             }
             return false;
@@ -169,18 +176,21 @@ namespace Elysium.WorkerNodeSetting
             //処理中プログレスバー初期化（5%）
             this.UpdateProgress(progressOffset);
             //Slave Nodeの停止プロセスを生成
-            Process process = this.launcher.CreateStopProcess(slaveNode.ListenPort);
+            using Process process = this.launcher.CreateStopProcess(slaveNode.ListenPort);
             try
             {
                 process.Start();
-                this.WaitUntil(() =>
+                var stopped = this.WaitUntil(() =>
                 {
                     // Stopping counts as done only once the stop process has exited and the worker
                     // process for that port is either unknown or exited.
                     return (!this.listenPortToProcess.TryGetValue(slaveNode.ListenPort, out Process slaveNodeProcess) || slaveNodeProcess.HasExited) && process.HasExited;
                 }, 10, progressOffset, progressMax);
-                //Slave Node停止完了通知
-                this.NotifyToStatusBar(Resources.SlaveNodeHasStopped, listenPort);
+                if (stopped)
+                {
+                    //Slave Node停止完了通知
+                    this.NotifyToStatusBar(Resources.SlaveNodeHasStopped, listenPort);
+                }
             }
             catch (Exception exception)
             {

@@ -75,8 +75,9 @@ namespace Elysium.WorkerNodeSetting {
                     startInfo.WorkingDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
                     // An empty InstallLogDir makes InstallLogPath empty, so /LogFile="" is passed.
-                    // The options must come before the assembly name.
-                    var args = string.Format("/LogFile=\"{0}\" /InstallStateDir=\"{1}\" {2}", InstallLogPath, InstallLogDir, ServiceExeName);
+                    // The folders are quoted so a trailing backslash cannot escape the closing
+                    // quote. The options must come before the assembly name.
+                    var args = string.Format("/LogFile={0} /InstallStateDir={1} {2}", QuoteArgument(InstallLogPath), QuoteArgument(InstallLogDir), ServiceExeName);
                     if (isUninstall) {
                         // installutil expects /uninstall ahead of the other options.
                         args = "/uninstall " + args;
@@ -162,10 +163,10 @@ namespace Elysium.WorkerNodeSetting {
         }
 
         private ManagementObject GetService() {
-            var query = new ManagementObjectSearcher {
+            using var query = new ManagementObjectSearcher {
                 Query = { QueryString = string.Format("SELECT * FROM Win32_Service WHERE Name = '{0}'", ServiceName) }
             };
-            var result = query.Get();
+            using var result = query.Get();
             if (result.Count <= 0) {
                 return null;
             }

@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Threading.Tasks;
 
@@ -18,7 +18,7 @@ namespace Elysium.WorkerNodeSetting {
         private readonly StatusBarViewModel statusBar;
         private readonly Action<string> showError;
 
-        private readonly Queue<Job> jobQueue = new Queue<Job>();
+        private readonly ConcurrentQueue<Job> jobQueue = new ConcurrentQueue<Job>();
 
         public WorkerNodeController(StatusBarViewModel statusBar, WorkerLauncher launcher, Action<string> showError) {
             this.statusBar = statusBar;
@@ -34,7 +34,7 @@ namespace Elysium.WorkerNodeSetting {
                         System.Threading.Thread.Sleep(1000);
                     }
                     else {
-                        var job = jobQueue.Dequeue();
+                        jobQueue.TryDequeue(out var job);
                         try {
                             job.Invoke();
                         }
@@ -67,21 +67,23 @@ namespace Elysium.WorkerNodeSetting {
                     return;
                 }
 
-                // WorkerNodeStarted is shown after the try block, so it also follows a failed
-                // start or a timed-out wait.
+                // WorkerNodeStarted is shown only when the start and the wait succeed; a node that
+                // does not come up in time is reported as a failed start.
                 UsingProgress(() => {
                     NotifyToStatusBar(Resources.StartingWorkerNode);
 
                     try {
                         launcher.Start(workerNodeStatus.ListenPort);
-                        WaitUntil(() => workerNodeStatus.IsRunning);
+                        if (!WaitUntil(() => workerNodeStatus.IsRunning)) {
+                            throw new TimeoutException("WorkerNode did not start in time.");
+                        }
+
+                        NotifyToStatusBar(Resources.WorkerNodeStarted);
                     }
                     catch (Exception e) {
                         showError.Invoke(string.Format("Failed to start WorkerNode {0}.{1}{2}",
                             workerNodeStatus.ListenPort, Environment.NewLine, e));
                     }
-
-                    NotifyToStatusBar(Resources.WorkerNodeStarted);
                 });
             }
         }
@@ -106,9 +108,11 @@ namespace Elysium.WorkerNodeSetting {
 
                     try {
                         launcher.Stop(workerNodeStatus.ListenPort);
-                        WaitUntil(() => workerNodeStatus.IsStopped);
+                        if (!WaitUntil(() => workerNodeStatus.IsStopped)) {
+                            throw new TimeoutException("WorkerNode did not stop in time.");
+                        }
 
-                        // The success text appears only when Stop and the wait did not throw.
+                        // The success text appears only when Stop and the wait succeeded.
                         NotifyToStatusBar(Resources.WorkerNodeHasStopped);
                     }
                     catch (Exception e) {

@@ -31,15 +31,20 @@ namespace Elysium.WorkerNodeSetting.Model
             {
                 // For Adapter, Reader and Writer
                 var adapterDefinition = FindAdapterDefinition(component);
-                // If the component matches no adapter, adapterDefinition is null and this line
-                // throws.
+                // A component that matches no adapter has no stored settings and is returned as
+                // it is.
+                if (adapterDefinition == null)
+                {
+                    return component;
+                }
                 dekCadId = adapterDefinition.DekCadId;
                 // A service that is not the adapter's writer is treated as its reader.
                 var isWriter = adapterDefinition.WriterServiceId == component.ServiceId;
-                // The query is lazy and is run again for each empty configuration below.
+                // The query is lazy and is run again for each empty configuration below. Values
+                // shared by the whole adapter count as well, as in CreateValueAppliedConfigs.
                 suConfigs = E3dsConfig.FromSettingUtility(settingUtil.CadSettings)
                     .Where(x => x.CadId == dekCadId && x.CadVersion == adapterDefinition.CadVersionId
-                        && (isWriter ? (x.Type == E3dsConfigType.Writer) : (x.Type == E3dsConfigType.Reader)));
+                        && (x.Type == E3dsConfigType.Adapter || (isWriter ? (x.Type == E3dsConfigType.Writer) : (x.Type == E3dsConfigType.Reader))));
             }
             else
             {

@@ -78,10 +78,14 @@ namespace Elysium.WorkerNodeSetting.Model
 
         /// <summary>
         /// Blocks until the current poll and sleep finish, up to about a second plus one check;
-        /// throws if no monitor was ever started.
+        /// does nothing while no monitor runs.
         /// </summary>
         public void StopStatusCheck()
         {
+            if (statusMonitorThread == null)
+            {
+                return;
+            }
             StopStatusMonitor();
             statusMonitorThread.Join();
             statusMonitorThread = null;

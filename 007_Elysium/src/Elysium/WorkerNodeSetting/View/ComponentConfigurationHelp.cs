@@ -29,7 +29,7 @@ namespace Elysium.WorkerNodeSetting.View
                     message = messages["en"];
                 }
                 if (message != "") {
-                    var helpForm = new ComponentConfigurationHelp(message);
+                    using var helpForm = new ComponentConfigurationHelp(message);
                     helpForm.ShowDialog();
                 }
             }

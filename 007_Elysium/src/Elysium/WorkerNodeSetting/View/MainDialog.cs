@@ -1060,7 +1060,8 @@ namespace Elysium.WorkerNodeSetting.View
 			buttonDeleteEnvironmentVariable.Click += (_sender, _e) =>
 			{
 				// Whole selected rows are removed first; the cell loop then removes rows that were
-				// only partly selected, skipping the placeholder new row, which cannot be removed.
+				// only partly selected, skipping the placeholder new row, which cannot be removed,
+				// and a row already removed for another of its cells.
 				foreach (DataGridViewRow row in dataGridViewEnvironmentVariable.SelectedRows)
 				{
 					dataGridViewEnvironmentVariable.Rows.Remove(row);
@@ -1068,7 +1069,7 @@ namespace Elysium.WorkerNodeSetting.View
 
 				foreach (DataGridViewCell cell in dataGridViewEnvironmentVariable.SelectedCells)
 				{
-					if (!cell.OwningRow.IsNewRow)
+					if (!cell.OwningRow.IsNewRow && cell.OwningRow.DataGridView != null)
 					{
 						dataGridViewEnvironmentVariable.Rows.Remove(cell.OwningRow);
 					}
@@ -1522,6 +1523,15 @@ namespace Elysium.WorkerNodeSetting.View
 			this.mainDialogViewModel.MakeEdited();
 		}
 
+		private void FillValueColumnHandler(object sender, CollectionChangeEventArgs changed)
+		{
+			var valueColumn = dataGridViewEnvironmentVariable.Columns["Value"];
+			if (valueColumn != null)
+			{
+				valueColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+			}
+		}
+
 		/// <summary>
 		/// Bindings of the node shown before stop moving values either way, so that they touch
 		/// that node no more even where clearing them leaves them attached to the control.
@@ -1616,16 +1626,10 @@ namespace Elysium.WorkerNodeSetting.View
 			// For Environment Variables
 			dataGridViewEnvironmentVariable.CellValueChanged -= MakeDataGridEditedHandler;
 			this.dataGridViewEnvironmentVariable.DataSource = workerNode.EnvironmentVariables;
-			// This handler is attached again every time a node is selected, so handlers pile up;
-			// each one only sets the Value column to fill the remaining width.
-			this.dataGridViewEnvironmentVariable.Columns.CollectionChanged += (sender, changed) =>
-			{
-				var valueColumn = dataGridViewEnvironmentVariable.Columns["Value"];
-				if (valueColumn != null)
-				{
-					valueColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-				}
-			};
+			// The handler is detached first, so selecting nodes again leaves only one; it sets the
+			// Value column to fill the remaining width.
+			this.dataGridViewEnvironmentVariable.Columns.CollectionChanged -= FillValueColumnHandler;
+			this.dataGridViewEnvironmentVariable.Columns.CollectionChanged += FillValueColumnHandler;
 			dataGridViewEnvironmentVariable.CellValueChanged += MakeDataGridEditedHandler;
 
 			// For LogLevel

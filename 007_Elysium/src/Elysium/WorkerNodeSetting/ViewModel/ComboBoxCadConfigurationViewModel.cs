@@ -8,7 +8,7 @@ namespace Elysium.WorkerNodeSetting.ViewModel
 {
     public class ComboBoxCadConfigurationViewModel : CadConfigurationViewModel
     {
-        public ComboBoxCadConfigurationViewModel(CadConfiguration config, ServiceDefinition service, string lang, Dictionary<string, string> options, string defaultOption) : base(config, service, lang)
+        public ComboBoxCadConfigurationViewModel(CadConfiguration config, ServiceDefinition service, string lang, Dictionary<string, string> options, string defaultOption) : base(config, lang)
         {
             // Each item is a KeyValuePair: the Value is displayed and the Key is the selected
             // value.

@@ -384,8 +384,8 @@ namespace Elysium.WorkerNodeSetting.ViewModel
 
         /// <summary>
         /// Any import message is treated as failure, and the current nodes are kept. On success the
-        /// list is replaced and the unsaved flag is cleared, because the screen now matches the
-        /// file.
+        /// old nodes stop polling, the list is replaced and the unsaved flag is cleared, because the
+        /// screen now matches the file.
         /// </summary>
         public bool Import(string filePath, bool skipInvokingInvalid = false)
         {
@@ -395,6 +395,7 @@ namespace Elysium.WorkerNodeSetting.ViewModel
                 statusBarViewModel.Text = importMessage;
                 return false;
             }
+            StopStatusCheck();
             UpdateWorkerNodeList(newNodes);
             workerConfigurationViewModel = newCommonConfig;
             Edited = false;
@@ -556,7 +557,7 @@ namespace Elysium.WorkerNodeSetting.ViewModel
                 }
                 else
                 {
-                    showInfo(Properties.Resources.FailedToStopService);
+                    showError(Properties.Resources.FailedToStopService);
                 }
             });
         }
