@@ -90,6 +90,22 @@ namespace Elysium.Tests.WorkerNodeSetting
 				viewModel.OpenSelectedWorkerNodeLog();
 				Assert.True(Wait.For(() => File.Exists(program.Settings.Root.File("viewed.txt"))));
 				Assert.Equal(program.Settings.Root.File("logs/worker_node_43001.log"), File.ReadAllText(program.Settings.Root.File("viewed.txt")).Trim());
+
+				// With the viewer gone, the shipped default (Notepad.exe, here a script on PATH) opens the log.
+				File.Delete(viewer);
+				Directory.CreateDirectory(program.Settings.Root.File("default"));
+				program.Settings.Root.Script("default/Notepad.exe", "echo \"$@\" > \"$(dirname \"$0\")/viewed.txt\"");
+				var path = System.Environment.GetEnvironmentVariable("PATH");
+				System.Environment.SetEnvironmentVariable("PATH", program.Settings.Root.File("default") + ":" + path);
+				try
+				{
+					viewModel.OpenSelectedWorkerNodeLog();
+					Assert.True(Wait.For(() => File.Exists(program.Settings.Root.File("default/viewed.txt"))));
+				}
+				finally
+				{
+					System.Environment.SetEnvironmentVariable("PATH", path);
+				}
 			}
 		}
 
