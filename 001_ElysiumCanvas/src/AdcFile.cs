@@ -38,10 +38,10 @@ namespace Elysium.Canvas
                 // Memo.
                 if (this.iniData != null && this.iniData.Sections.ContainsSection(this.sectionNameScenario))
                 {
-                    var sections = this.iniData.Sections[this.sectionNameScenario];
-                    if (sections.ContainsKey(this.keyNameMemo))
+                    var section = this.iniData.Sections[this.sectionNameScenario];
+                    if (section.ContainsKey(this.keyNameMemo))
                     {
-                        return sections[this.keyNameMemo];
+                        return section[this.keyNameMemo];
                     }
                 }
                 return null;

@@ -93,8 +93,7 @@ namespace Elysium.Canvas
 			{
 				if (key == ParameterSet.KeyOutputfile)
 				{
-					var fileResource = GetFileResource(key);
-					return fileResource;
+					return GetFileResource(key);
 				}
 				else if (key == ParameterSet.KeyProcess)
 				{
@@ -322,10 +321,10 @@ namespace Elysium.Canvas
 			// ディレクトリのコピー
 			foreach (var directory in Directory.GetDirectories(sourceDirectory))
 			{
-				var fileName = Path.GetFileName(directory);
-                if (fileName != null)
+				var directoryName = Path.GetFileName(directory);
+                if (directoryName != null)
                 {
-                    this.DirectoryCopy(directory, Path.Combine(targetDirectory, fileName));
+                    this.DirectoryCopy(directory, Path.Combine(targetDirectory, directoryName));
                 }
 			}
 		}

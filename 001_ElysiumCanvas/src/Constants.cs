@@ -32,7 +32,7 @@ namespace Elysium.Canvas
 		/// <summary>
 		/// Used when a session name is derived for master-side processing.
 		/// </summary>
-		public class SessinId
+		public class SessionId
 		{
 			/// <summary>
 			/// セッション名をマスター処理であることを示す値から算出する際に用いる文字列を表します。
@@ -52,7 +52,7 @@ namespace Elysium.Canvas
         /// <summary>
         /// Header keys set on IBasicProperties.Headers; CallAsync always sends the method key.
         /// </summary>
-        public class PropertieHeader
+        public class PropertyHeader
         {
             /// <summary>
             /// IBasicProperties.Headersのkeyにわたす。メソッドの名前

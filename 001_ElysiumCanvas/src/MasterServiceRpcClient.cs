@@ -24,7 +24,7 @@ namespace Elysium.Canvas
 		{
 			// Example: worker group "g1" gives queue "asfalis.g1.master_service_rpc". Declared
 			// durable and non-exclusive, so repeated Create calls on the same name are harmless.
-			string queueName = "asfalis." + workerGroup + ".master_service_rpc";
+			string queueName = "asfalis." + workerGroup + "." + Constants.ExchangeSuffix.MasterServiceRpc;
 			channel.QueueDeclare(queueName, true, false, false, null);
 			return new MasterServiceRpcClient(channel, queueName);
 		}
@@ -90,20 +90,20 @@ namespace Elysium.Canvas
 		{
 			EnsureSubscription();
 
-			IBasicProperties replyProps = Model.CreateBasicProperties();
-			replyProps.CorrelationId = Guid.NewGuid().ToString();
+			IBasicProperties requestProperties = Model.CreateBasicProperties();
+			requestProperties.CorrelationId = Guid.NewGuid().ToString();
 			// Replies go to the subscription queue created by EnsureSubscription, which must run
 			// first.
-			replyProps.ReplyTo = Subscription.QueueName;
+			requestProperties.ReplyTo = Subscription.QueueName;
 
-			replyProps.Headers = new Dictionary<string, object>
+			requestProperties.Headers = new Dictionary<string, object>
 			{
-				{ Constants.PropertieHeader.Method, methodName}
+				{ Constants.PropertyHeader.Method, methodName}
 			};
 			string message = JsonConvert.SerializeObject(obj);
-			this.Cast(replyProps, Encoding.UTF8.GetBytes(message));
+			this.Cast(requestProperties, Encoding.UTF8.GetBytes(message));
             // Stored only after Cast returns, so a failed send leaves the previous id in place.
-            _correlationId = replyProps.CorrelationId;
+            _correlationId = requestProperties.CorrelationId;
 		}
 
 		public BasicDeliverEventArgs Retrieve()

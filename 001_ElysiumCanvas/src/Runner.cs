@@ -87,7 +87,7 @@ namespace Elysium.Canvas
         {
             // The wrapper already defines the Canvas classes, so the script's own canvas and
             // plugin/report requires are dropped to keep them from loading over the wrapper.
-            string script = RemoveRequreLines(rawScript);
+            string script = RemoveRequireLines(rawScript);
 
             // The task file must outlive engine.Execute, so it is disposed only after the script
             // has finished or thrown.
@@ -143,8 +143,6 @@ ARGV = ['{2}']
 
                 // Elysium.Canvas.Sessionを設定する
                 var engine = Ruby.CreateEngine();
-                // Not used by the code below.
-                var redirSio = new IronRuby.StandardLibrary.StringIO.StringIO();
                 var scope = engine.CreateScope();
                 // The wrapper reads current_session from this scope and moves it into a global
                 // once, at its first line.
@@ -166,12 +164,12 @@ ARGV = ['{2}']
                 {
                     // Only Ruby-side errors carry a Ruby backtrace; for other exceptions this is
                     // null and only the RPC error list below is logged.
-                    IronRuby.Runtime.RubyExceptionData rubyEx = IronRuby.Runtime.RubyExceptionData.GetInstance(ex);
-                    if (rubyEx != null)
+                    IronRuby.Runtime.RubyExceptionData rubyExceptionData = IronRuby.Runtime.RubyExceptionData.GetInstance(ex);
+                    if (rubyExceptionData != null)
                     {
                         session.LogInfo(ex.Message);
                         Logger.LogError(ex.Message, eventId);
-                        foreach (var backtrace in rubyEx.Backtrace)
+                        foreach (var backtrace in rubyExceptionData.Backtrace)
                         {
                             session.LogInfo(backtrace.ToString());
                             Logger.LogError(backtrace.ToString(), eventId);
@@ -179,11 +177,10 @@ ARGV = ['{2}']
                     }
 
                     // エラーリストがスクリプトで取得できるよう、例外のエラーリストをセッションログにたし込む
-                    var crex = ex as CanvasRpcException;
                     // Other exceptions are not logged here, only rethrown.
-                    if (crex != null)
+                    if (ex is CanvasRpcException rpcException)
                     {
-                        crex.CanvasRpcResult.ErrorList.ForEach(delegate(CanvasRpcResult.Error error)
+                        rpcException.CanvasRpcResult.ErrorList.ForEach(delegate(CanvasRpcResult.Error error)
                         {
                             session.LogInfo(error.Message);
                             Logger.LogError(error.Message, eventId);
@@ -268,7 +265,7 @@ end";
         /// Drops whole lines starting with the canvas or plugin/report require in either quote
         /// style; leading spaces or a require later in a line are kept.
         /// </summary>
-        private string RemoveRequreLines(string rawScript)
+        private string RemoveRequireLines(string rawScript)
         {
             var sb = new StringBuilder();
 

@@ -36,7 +36,7 @@ namespace Elysium.Canvas
             var exchangeName = string.Format("asfalis.{0}.{1}", workerGroup, Constants.ExchangeSuffix.WorkerRpc);
             var properties = channel.CreateBasicProperties();
             properties.Headers = new Dictionary<string, object>();
-            properties.Headers[Constants.PropertieHeader.Method] = Constants.RpcMethod.RegisterWorker;
+            properties.Headers[Constants.PropertyHeader.Method] = Constants.RpcMethod.RegisterWorker;
             channel.BasicPublish(exchangeName, "", properties, new byte[0]);
         }
     }

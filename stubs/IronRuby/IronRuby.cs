@@ -66,11 +66,3 @@ namespace IronRuby.Builtins
 	{
 	}
 }
-
-namespace IronRuby.StandardLibrary.StringIO
-{
-	/// <summary>Ruby's StringIO.</summary>
-	public sealed class StringIO
-	{
-	}
-}

@@ -35,7 +35,7 @@ namespace Elysium.Canvas.MasterServiceStandIn
 				var consumer = new EventingBasicConsumer(channel);
 				consumer.Received += (sender, request) =>
 				{
-					var method = Encoding.UTF8.GetString((byte[])request.BasicProperties.Headers[Constants.PropertieHeader.Method]);
+					var method = Encoding.UTF8.GetString((byte[])request.BasicProperties.Headers[Constants.PropertyHeader.Method]);
 					var body = Encoding.UTF8.GetString(request.Body);
 					Console.WriteLine(method + " " + body);
 					var reply = channel.CreateBasicProperties();
