@@ -20,7 +20,7 @@ namespace Elysium.ApplicationBase
     {
       // The path is lowercased before lookup, so it only matches keys stored in lowercase; callers
       // may pass any casing.
-      return GetResourcePaths(assembly).Contains((resourcePath.ToLower()));
+      return GetResourcePaths(assembly).Contains(resourcePath.ToLower());
     }
 
     public static IEnumerable<object> GetResourcePaths(Assembly assembly)
@@ -32,7 +32,7 @@ namespace Elysium.ApplicationBase
       {
         ResourceSet resSet = resMgr.GetResourceSet(cul, true, true);
         foreach (DictionaryEntry resource in resSet)
-          yield return (resource.Key);
+          yield return resource.Key;
       }
       finally
       {

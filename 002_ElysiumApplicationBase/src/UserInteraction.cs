@@ -152,8 +152,7 @@ namespace Elysium.ApplicationBase
         }
         else
         {
-          string initialDir;
-          initialDir = Path.GetDirectoryName(currentSelection);
+          string initialDir = Path.GetDirectoryName(currentSelection);
           // GetDirectoryName returns null for a root path, which leaves the dialog's default
           // folder.
           if (initialDir != null)

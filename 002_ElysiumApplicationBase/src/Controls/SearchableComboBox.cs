@@ -34,7 +34,7 @@ namespace Elysium.ApplicationBase.Controls
         /// </summary>
         public SearchableComboBox()
         {
-            this.Loaded += (e, p) =>
+            this.Loaded += (sender, e) =>
             {
                 // Loaded fires again after the control is reparented; the parts and their
                 // handlers from the first Loaded stay, so they are attached only once.
@@ -516,7 +516,7 @@ namespace Elysium.ApplicationBase.Controls
             }
 
             // Prioritized first matching items.
-            var out_find_item = default(object);
+            var foundItem = default(object);
 
             // Match from inside the ComboBoxItem.
             foreach (var item in this._comboBox.Items)
@@ -524,26 +524,26 @@ namespace Elysium.ApplicationBase.Controls
 
                 // An exact-case match wins at once. Otherwise the last case-insensitive match is
                 // kept, so of "ab" and "AB", typing "Ab" gives "AB".
-                var ele_text = this.ToString(item);
+                var itemText = this.ToString(item);
 
-                if (string.IsNullOrEmpty(ele_text))
+                if (string.IsNullOrEmpty(itemText))
                 {
                     continue;
                 }
 
-                if (ele_text == text)
+                if (itemText == text)
                 {
-                    out_find_item = item;
+                    foundItem = item;
                     break;
                 }
-                else if (ele_text.Equals(text, StringComparison.OrdinalIgnoreCase))
+                else if (itemText.Equals(text, StringComparison.OrdinalIgnoreCase))
                 {
                     // Ignore case sensitive.
-                    out_find_item = item;
+                    foundItem = item;
                 }
             }
 
-            return out_find_item;
+            return foundItem;
         }
 
         /// <summary>

@@ -10,11 +10,11 @@ namespace Elysium.ApplicationBase.Model
     {
       private readonly TextLogger _textLogger;
 
-      public Factory(string appliactionName)
+      public Factory(string applicationName)
       {
         var localAppDataDir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
-        var logDirectory = Path.Combine(Path.Combine(Path.Combine(localAppDataDir, "Elysium"), appliactionName), "logs");
+        var logDirectory = Path.Combine(Path.Combine(Path.Combine(localAppDataDir, "Elysium"), applicationName), "logs");
         if (!Directory.Exists(logDirectory))
         {
           Directory.CreateDirectory(logDirectory);
