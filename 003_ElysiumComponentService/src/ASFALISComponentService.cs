@@ -18,7 +18,7 @@ namespace Elysium.Component.Service
     public class ASFALISComponentService : ServiceBase
     {
         private static readonly string workerLauncherExeName = "WorkerLauncher.exe";
-        private static readonly string servieConfigXmlName = Elysium.SlaveNode.ServiceConfig.XmlFileName;
+        private static readonly string serviceConfigXmlName = Elysium.SlaveNode.ServiceConfig.XmlFileName;
         private NodeProcessMonitor nodeProcessMonitor;
         private System.ComponentModel.IContainer components;
         private EventLog eventLog;
@@ -55,9 +55,9 @@ namespace Elysium.Component.Service
                 ComponentEventLogger.Error("Failed to run \"WorkerNode Service\". ServiceConfig.xml is not found.");
                 Environment.Exit(1);
             }
-            var servieConfigPath = Path.Combine(settingsDirectory, servieConfigXmlName);
-            var wndms = Elysium.SlaveNode.ServiceConfig.LoadDriveMountSetting(servieConfigPath);
-            if (!wndms.Mountable())
+            var serviceConfigPath = Path.Combine(settingsDirectory, serviceConfigXmlName);
+            var driveMountSetting = Elysium.SlaveNode.ServiceConfig.LoadDriveMountSetting(serviceConfigPath);
+            if (!driveMountSetting.Mountable())
             {
                 ComponentEventLogger.Error("Failed to run \"WorkerNode Service\". Please specify the work folder from [File] > [Common Configuration] >[Working Directory Settings], and then try again.");
                 Environment.Exit(1);
@@ -73,7 +73,7 @@ namespace Elysium.Component.Service
 
             // Mounting comes before the launcher so the workers start with the drive already
             // available.
-            if(!MountSharedDrive(wndms))
+            if(!MountSharedDrive(driveMountSetting))
             {
                 ComponentEventLogger.Error("Failed to mount the specified network drive. Please ensure that the settings are appropriate.");
                 Environment.Exit(1);
@@ -83,7 +83,7 @@ namespace Elysium.Component.Service
             InvokeWorkerLauncher();
 
             // find ports to check from ServiceConfig.xml
-            var listenPorts = Elysium.SlaveNode.ServiceConfig.LoadAllListenPorts(servieConfigPath);
+            var listenPorts = Elysium.SlaveNode.ServiceConfig.LoadAllListenPorts(serviceConfigPath);
             nodeProcessMonitor = new NodeProcessMonitor(listenPorts);
             // Checks once at once, then every 5 s until all ports report running or the timeout
             // passes.
@@ -134,14 +134,14 @@ namespace Elysium.Component.Service
                 ComponentEventLogger.Error("Failed to run \"WorkerNode Service\". ServiceConfig.xml is not found.");
                 Environment.Exit(1);
             }
-            var servieConfigPath = Path.Combine(settingsDirectory, servieConfigXmlName);
-            var wndms = Elysium.SlaveNode.ServiceConfig.LoadDriveMountSetting(servieConfigPath);
-            if (!wndms.Mountable())
+            var serviceConfigPath = Path.Combine(settingsDirectory, serviceConfigXmlName);
+            var driveMountSetting = Elysium.SlaveNode.ServiceConfig.LoadDriveMountSetting(serviceConfigPath);
+            if (!driveMountSetting.Mountable())
             {
                 ComponentEventLogger.Error("Failed to run \"WorkerNode Service\". Please specify the work folder from [File] > [Common Configuration] >[Working Directory Settings], and then try again.");
                 Environment.Exit(1);
             }
-            UnmountSharedDrive(wndms);
+            UnmountSharedDrive(driveMountSetting);
             if (!WaitUntil(() =>
             {
                 // Uses the monitor created in OnStart, so this relies on OnStart having completed

@@ -49,7 +49,7 @@ namespace Elysium.Component.Service
 
             // Comparing against expectedStatus lets the same check serve both waiting for start
             // and waiting for stop.
-            return ((p.ExitCode.ToString() == "0") == expectedStatus);
+            return (p.ExitCode == 0) == expectedStatus;
         }
 
         public void KillAll()
