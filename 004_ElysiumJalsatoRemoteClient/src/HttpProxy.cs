@@ -39,7 +39,7 @@ namespace Elysium.JalsatoRemote.Client
         {
             var request = new CheckAccessibilityRequest(filePath);
             var response = await PostAsync("check_accessibility", request);
-            return response.Result && response.Message == "true" ? true : false;
+            return response.Result && response.Message == "true";
         }
         public async Task<string> EnqueueAsync(EnqueueInfo enqueueInfo)
         {
@@ -62,7 +62,7 @@ namespace Elysium.JalsatoRemote.Client
         public async Task<bool> PingAsync(bool withClose = false)
         {
             var response = await GetAsync("ping", null, withClose);
-            return response.Result && response.Message == "true" ? true : false;
+            return response.Result && response.Message == "true";
         }
         public async Task<int> ProtocolVersionAsync()
         {
