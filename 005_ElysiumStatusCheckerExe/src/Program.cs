@@ -13,7 +13,7 @@ namespace Elysium.StatusCheckerExe
             {
                 var option = CmdLine.CommandLine.Parse<StatusCheckerOption>();
 
-                if (option.Help == true)
+                if (option.Help)
                 {
                     ShowHint();
                     // Asking for help also exits with 9999, so scripts cannot tell it from a
