@@ -58,7 +58,7 @@ namespace Elysium.SlaveNode
             EnabledView.RowFilter = ColumnNameEnabled + "= true";
         }
 
-        internal void AddComponentTableRow(ComponentListItem component, string customCumponentServiceId)
+        internal void AddComponentTableRow(ComponentListItem component, string customComponentServiceId)
         {
             var newRow = NewRow();
             newRow[ColumnNameComponent] = component;
@@ -66,7 +66,7 @@ namespace Elysium.SlaveNode
             newRow[ColumnNameEnabled] = false;
             newRow[ColumnNameType] = GetComponentType(component);
             newRow[ColumnNameShown] = true;
-            newRow[ColumnNameCustomComponentServiceId] = customCumponentServiceId;
+            newRow[ColumnNameCustomComponentServiceId] = customComponentServiceId;
             this.Rows.Add(newRow);
         }
 

@@ -113,19 +113,19 @@ namespace Elysium.SlaveNode
                 attribute = nodeItem.Attributes[AttributeName.Key];
                 if (attribute != null)
                 {
-                    Key = attribute.Value.ToString();
+                    Key = attribute.Value;
                 }
 
                 attribute = nodeItem.Attributes[AttributeName.Value];
                 if (attribute != null)
                 {
-                    Value = attribute.Value.ToString();
+                    Value = attribute.Value;
                 }
 
                 attribute = nodeItem.Attributes[AttributeName.Type];
                 if (attribute != null)
                 {
-                    Type = attribute.Value.ToString();
+                    Type = attribute.Value;
                 }
 
                 ItemList = new List<ServiceConfig.Item>();
@@ -148,10 +148,10 @@ namespace Elysium.SlaveNode
             {
                 get
                 {
-                    var tmp = Key.Split(new char[] { '_' });
-                    if (tmp.Length > 3)
+                    var parts = Key.Split(new char[] { '_' });
+                    if (parts.Length > 3)
                     {
-                        return tmp[tmp.Length - 1];
+                        return parts[parts.Length - 1];
                     }
                     else
                     {
@@ -168,10 +168,10 @@ namespace Elysium.SlaveNode
             {
                 get
                 {
-                    var tmp = Key.Split(new char[] { '_' });
-                    if (tmp.Length > 3)
+                    var parts = Key.Split(new char[] { '_' });
+                    if (parts.Length > 3)
                     {
-                        return tmp[tmp.Length - 2];
+                        return parts[parts.Length - 2];
                     }
                     else
                     {
@@ -200,17 +200,17 @@ namespace Elysium.SlaveNode
                 XmlAttribute attribute;
 
                 attribute = nodeService.Attributes[AttributeName.Id];
-                if (attribute != null) { Id = attribute.Value.ToString(); }
+                if (attribute != null) { Id = attribute.Value; }
 
                 attribute = nodeService.Attributes[AttributeName.Label];
-                if (attribute != null) { Label = attribute.Value.ToString(); }
+                if (attribute != null) { Label = attribute.Value; }
 
                 // Any value other than the exact string "false" (including "False" or a missing
                 // attribute) leaves the service enabled. This matches CreateService, which writes
                 // the attribute only to disable a service.
                 Enabled = true;
                 attribute = nodeService.Attributes[AttributeName.Enabled];
-                Enabled = (attribute != null && attribute.Value.ToString() == AttributeValue.False) ? false : true;
+                Enabled = !(attribute != null && attribute.Value == AttributeValue.False);
 
                 foreach (XmlNode nodeCadInfo in nodeService.SelectNodes(TagName.LocalData + "/" + TagName.Item))
                 {
@@ -259,7 +259,7 @@ namespace Elysium.SlaveNode
                 {
                     XmlAttribute xmlAttr = this.nodeServiceGroup.Attributes[AttributeName.ListenPort];
                     int port = 0;
-                    if ((xmlAttr != null) && Int32.TryParse(xmlAttr.Value.ToString(), out port))
+                    if ((xmlAttr != null) && Int32.TryParse(xmlAttr.Value, out port))
                     {
                         return port;
                     }
@@ -280,7 +280,7 @@ namespace Elysium.SlaveNode
                     XmlAttribute xmlAttr = this.nodeServiceGroup.Attributes[AttributeName.Label];
                     if (xmlAttr != null)
                     {
-                        return xmlAttr.Value.ToString();
+                        return xmlAttr.Value;
                     }
                     else
                     {
@@ -294,9 +294,9 @@ namespace Elysium.SlaveNode
                 get
                 {
                     XmlAttribute xmlAttr = this.nodeServiceGroup.Attributes[AttributeName.Guid];
-                    if ((xmlAttr != null) && !String.IsNullOrEmpty(xmlAttr.Value.ToString()))
+                    if ((xmlAttr != null) && !String.IsNullOrEmpty(xmlAttr.Value))
                     {
-                        return xmlAttr.Value.ToString();
+                        return xmlAttr.Value;
                     }
                     else
                     {
@@ -331,9 +331,9 @@ namespace Elysium.SlaveNode
                 get
                 {
                     XmlAttribute xmlAttr = this.nodeServiceGroup.Attributes[AttributeName.Id];
-                    if ((xmlAttr != null) && !String.IsNullOrEmpty(xmlAttr.Value.ToString()))
+                    if ((xmlAttr != null) && !String.IsNullOrEmpty(xmlAttr.Value))
                     {
-                        return xmlAttr.Value.ToString();
+                        return xmlAttr.Value;
                     }
                     else
                     {
@@ -490,7 +490,7 @@ namespace Elysium.SlaveNode
                 XmlAttribute xmlValue = nodeResult.Attributes[AttributeName.Value];
                 if (xmlValue != null)
                 {
-                    return xmlValue.Value.ToString();
+                    return xmlValue.Value;
                 }
                 else
                 {
@@ -581,19 +581,19 @@ namespace Elysium.SlaveNode
                 var queueHostnameNode = nodeWorkerConfiguration.Attributes[AttributeName.QueueHostname];
                 if (queueHostnameNode != null)
                 {
-                    serviceConfig.QueueHostname = queueHostnameNode.Value.ToString();
+                    serviceConfig.QueueHostname = queueHostnameNode.Value;
                 }
 
                 var elySecServerNode = nodeWorkerConfiguration.Attributes[AttributeName.ElySecServer];
                 if (elySecServerNode != null)
                 {
-                    serviceConfig.ElySecServer = elySecServerNode.Value.ToString();
+                    serviceConfig.ElySecServer = elySecServerNode.Value;
                 }
 
                 var elySecPortNode = nodeWorkerConfiguration.Attributes[AttributeName.ElySecPort];
                 if (elySecPortNode != null)
                 {
-                    serviceConfig.ElySecPort = elySecPortNode.Value.ToString();
+                    serviceConfig.ElySecPort = elySecPortNode.Value;
                 }
 
                 serviceConfig.ReadDriveMountSettingFrom(nodeWorkerConfiguration);                
@@ -640,10 +640,8 @@ namespace Elysium.SlaveNode
 
             var result = new List<int>();
 
-            foreach (object o in xmlDoc.SelectNodes("/" + TagName.ConfigInfo + "/" + TagName.ServiceGroupList + "/" + TagName.ServiceGroup))
+            foreach (XmlNode node in xmlDoc.SelectNodes("/" + TagName.ConfigInfo + "/" + TagName.ServiceGroupList + "/" + TagName.ServiceGroup))
             {
-                var node = (XmlNode)o;
-
                 var serviceGroup = new ServiceGroup(node);
                 result.Add(serviceGroup.ListenPort);
             }
@@ -675,22 +673,22 @@ namespace Elysium.SlaveNode
             if (IsAttributeNullOrValueEmpty(xmlMappedUsername) || IsAttributeNullOrValueEmpty(xmlMappedUserPassword) || IsAttributeNullOrValueEmpty(xmlMappedUserPasswordKey) || IsAttributeNullOrValueEmpty(xmlMappedUserPasswordIv))
             {
                 this.DriveMountSetting = new DriveMountSetting(){                 
-                    Letter = xmlMappedDrive.Value.ToString(),
-                    UncPath = xmlMappedDriveUnc.Value.ToString()
+                    Letter = xmlMappedDrive.Value,
+                    UncPath = xmlMappedDriveUnc.Value
                 };
                 return;
             }
 
             this.DriveMountSetting = new DriveMountSetting()
             {
-                Letter = xmlMappedDrive.Value.ToString(),
-                UncPath = xmlMappedDriveUnc.Value.ToString(),
-                UserName = xmlMappedUsername.Value.ToString(),
+                Letter = xmlMappedDrive.Value,
+                UncPath = xmlMappedDriveUnc.Value,
+                UserName = xmlMappedUsername.Value,
                 Password = new AesPassword()
                 {
-                    EncryptedPassword = xmlMappedUserPassword.Value.ToString(),
-                    Key = xmlMappedUserPasswordKey.Value.ToString(),
-                    IV = xmlMappedUserPasswordIv.Value.ToString()
+                    EncryptedPassword = xmlMappedUserPassword.Value,
+                    Key = xmlMappedUserPasswordKey.Value,
+                    IV = xmlMappedUserPasswordIv.Value
                 }             
             };           
         }
@@ -761,9 +759,9 @@ namespace Elysium.SlaveNode
             slaveNode.AsfalisSetting.ModuleFolder = serviceGroup.AsfalisInstallDir;
             slaveNode.AsfalisSetting.CustomFolder = serviceGroup.CustomDir;
 
-            foreach (var x in serviceGroup.EnvironmentVariables)
+            foreach (var environmentVariable in serviceGroup.EnvironmentVariables)
             {
-                slaveNode.AsfalisSetting.EnvironmentVariables.Rows.Add(new object[] { x.Key, x.Value });
+                slaveNode.AsfalisSetting.EnvironmentVariables.Rows.Add(new object[] { environmentVariable.Key, environmentVariable.Value });
             }
 
             // Runs after the module and custom folders and environment variables are copied.
@@ -822,10 +820,10 @@ namespace Elysium.SlaveNode
                         {
                             if (pair.Key.Id == serviceDef.Id)
                             {
-                                pair.Value.ForEach((cadConfiguraiton) => {
-                                    if (cadConfiguraiton.Keyword == itemSub.Key)
+                                pair.Value.ForEach((cadConfiguration) => {
+                                    if (cadConfiguration.Keyword == itemSub.Key)
                                     {
-                                        cadConfiguraiton.Value = itemSub.Value;
+                                        cadConfiguration.Value = itemSub.Value;
                                     }
                                 });
                             }

@@ -33,7 +33,7 @@ namespace Elysium.WorkerNode
         public override bool Equals(object obj)
         {
             if (obj is ICommunication) return _communication.Equals(obj);
-            return (obj is StatusChecker status) ? status.Equals(_communication) : false;
+            return obj is StatusChecker status && status.Equals(_communication);
         }
 
         public override int GetHashCode()

@@ -53,9 +53,9 @@ namespace Elysium.WorkerNode.ServiceConfig
 			/// <summary>
 			/// Key and Value throw if the attribute is missing; Type alone tolerates absence.
 			/// </summary>
-			public string Key => xmlNode.Attributes["key"].Value.ToString();
+			public string Key => xmlNode.Attributes["key"].Value;
 			public string Type => xmlNode.Attributes["type"]?.Value?.ToString();
-			public string Value => xmlNode.Attributes["value"].Value.ToString();
+			public string Value => xmlNode.Attributes["value"].Value;
 
 		}
 	}

@@ -15,7 +15,7 @@ namespace Elysium.WorkerNode.ServiceConfig
 				XmlAttribute listenPortAttr = xmlNode.Attributes["listen_port"];
 				int port;
 				// A missing or non-numeric listen_port yields 0 rather than an exception.
-				return listenPortAttr != null && int.TryParse(listenPortAttr.Value.ToString(), out port) ? port : 0;
+				return listenPortAttr != null && int.TryParse(listenPortAttr.Value, out port) ? port : 0;
 			}
 		}
 
@@ -24,7 +24,7 @@ namespace Elysium.WorkerNode.ServiceConfig
 			get {
 				XmlAttribute label = xmlNode.Attributes["label"];
 				// Missing or empty label both collapse to the empty string, never null.
-				return label != null && !string.IsNullOrEmpty(label.Value.ToString()) ? label.Value.ToString() : "";
+				return label != null && !string.IsNullOrEmpty(label.Value) ? label.Value : "";
 			}
 		}
 
@@ -33,7 +33,7 @@ namespace Elysium.WorkerNode.ServiceConfig
 			get
 			{
 				XmlAttribute guid = xmlNode.Attributes["guid"];
-				return guid != null && !string.IsNullOrEmpty(guid.Value.ToString()) ? guid.Value.ToString() : "";
+				return guid != null && !string.IsNullOrEmpty(guid.Value) ? guid.Value : "";
 			}
 		}
 

@@ -31,8 +31,8 @@ namespace Elysium.WorkerNode.ServiceConfig
 			this.cadInfo = cadInfo;
 		}
 
-		public string Id => xmlNode.Attributes["id"].Value.ToString();
-		public string Label => xmlNode.Attributes["label"].Value.ToString();
+		public string Id => xmlNode.Attributes["id"].Value;
+		public string Label => xmlNode.Attributes["label"].Value;
 		public string ServiceType => xmlNode.Attributes["service_type"]?.Value?.ToString();
 		public bool Enabled
 		{
@@ -40,7 +40,7 @@ namespace Elysium.WorkerNode.ServiceConfig
 				XmlAttribute en = xmlNode.Attributes["enabled"];
 				// Any value other than exactly "false" counts as enabled, including "False" and an
 				// absent attribute.
-				return en == null || en.Value.ToString() != "false"; 
+				return en == null || en.Value != "false"; 
 			}
 		}
 
