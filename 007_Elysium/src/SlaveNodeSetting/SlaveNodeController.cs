@@ -119,7 +119,7 @@ namespace SlaveNodeSetting
         {
             this.jobQueue.Enqueue(new Job() { Type = Job.JobType.Stop, SlaveNode = slaveNode });
         }
-        internal void RestartAcync(Elysium.SlaveNode.SlaveNode slaveNode)
+        internal void RestartAsync(Elysium.SlaveNode.SlaveNode slaveNode)
         {
             this.jobQueue.Enqueue(new Job() { Type = Job.JobType.Restart, SlaveNode = slaveNode });
         }

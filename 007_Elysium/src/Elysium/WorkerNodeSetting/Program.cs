@@ -168,7 +168,7 @@ namespace Elysium.WorkerNodeSetting
 				// it and is modal to it.
 				helper.Owner = windowHandle;
 
-				EventHandler closeHandler = (s, ex) => window.Close();
+				EventHandler closeHandler = (s, e) => window.Close();
 				viewModel.RequestClose += closeHandler;
 				window.ShowDialog();
 				// The handler is detached after the dialog closes so the view model does not keep

@@ -75,7 +75,7 @@ namespace SlaveNodeSetting.ViewModel
             // A chosen folder replaces the text and raises ValueModified at once, since the text
             // box never gets focus in this path.
             var directorySelection                 = new DirectorySelectionCommandViewModel("...", new UserInteraction(), () => Value, directory => { Value = directory; OnValueModified(); });
-            var directorySelectionButton           = new Button() { Content = directorySelection.DisplayName, Command = directorySelection.Command, MaxWidth = 20, MinWidth = 20, HorizontalAlignment = HorizontalAlignment.Left };
+            var directorySelectionButton           = new Button() { Content = directorySelection.DisplayName, Command = directorySelection.Command, MaxWidth = EditMethodWidth, MinWidth = EditMethodWidth, HorizontalAlignment = HorizontalAlignment.Left };
             // The button also reports focus so listeners see this entry as the active one.
             directorySelectionButton.Click        += (s, e) => OnFocus();
             EditMethod                             = directorySelectionButton;
@@ -94,7 +94,7 @@ namespace SlaveNodeSetting.ViewModel
         {
             // The callback ignores the index argument and uses only the chosen path.
             var fileSelection                      = new FileSelectionCommandViewModel("...", new UserInteraction(), () => Value, (filePath, index) => { Value = filePath; OnValueModified(); }, false);
-            var fileSelectionButton                = new Button() { Content = fileSelection.DisplayName, Command = fileSelection.Command, MaxWidth = 20, MinWidth = 20, HorizontalAlignment = HorizontalAlignment.Left };
+            var fileSelectionButton                = new Button() { Content = fileSelection.DisplayName, Command = fileSelection.Command, MaxWidth = EditMethodWidth, MinWidth = EditMethodWidth, HorizontalAlignment = HorizontalAlignment.Left };
             fileSelectionButton.Click             += (s, e) => OnFocus();
             EditMethod                             = fileSelectionButton;
         }

@@ -7,7 +7,7 @@ using Prop = Elysium.WorkerNodeSetting.Properties;
 namespace Elysium.WorkerNodeSetting.View
 {
     /// <summary>
-    /// Interaction logic for WorkerCondigurationWindow.xaml
+    /// Interaction logic for WorkerConfigurationWindow.xaml
     /// </summary>
     public partial class WorkerConfigurationWindow
     {

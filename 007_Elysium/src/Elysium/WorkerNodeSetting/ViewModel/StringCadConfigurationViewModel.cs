@@ -76,8 +76,8 @@ namespace Elysium.WorkerNodeSetting.ViewModel
             {
                 Content = selectDirectory.DisplayName,
                 Command = selectDirectory.Command,
-                MaxWidth = 20,
-                MinWidth = 20,
+                MaxWidth = EditMethodWidth,
+                MinWidth = EditMethodWidth,
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Left
             };
             button.Click += (s, e) => OnFocus();
@@ -105,8 +105,8 @@ namespace Elysium.WorkerNodeSetting.ViewModel
             {
                 Content = selectFile.DisplayName,
                 Command = selectFile.Command,
-                MaxWidth = 20,
-                MinWidth = 20,
+                MaxWidth = EditMethodWidth,
+                MinWidth = EditMethodWidth,
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Left
             };
             button.Click += (s, e) => OnFocus();
