@@ -68,7 +68,7 @@ ErrorCode
     /// </summary>
     internal static class Error
     {
-        public const int ServiceConfgXmlIsNotFound = 1;
+        public const int ServiceConfigXmlIsNotFound = 1;
         public const int UnknownError = 999;
     }
 }

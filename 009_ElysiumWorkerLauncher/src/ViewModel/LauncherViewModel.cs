@@ -150,7 +150,7 @@ namespace Elysium.WorkerLauncher.ViewModel
                 if (serviceConfigXmlPath == null)
                 {
                     AddMessage("Failed to find ServiceConfig.xml");
-                    return Error.ServiceConfgXmlIsNotFound;
+                    return Error.ServiceConfigXmlIsNotFound;
                 }
 
                 // The localized settings are picked by the UI culture's two-letter language code,
@@ -217,22 +217,22 @@ namespace Elysium.WorkerLauncher.ViewModel
                 if (serviceConfigXmlPath == null)
                 {
                     this.AddMessage("Failed to find ServiceConfig.xml");
-                    return Error.ServiceConfgXmlIsNotFound;
+                    return Error.ServiceConfigXmlIsNotFound;
                 }
 
                 ServiceConfig serviceConfig = ServiceConfig.LoadServiceConfigXml(serviceConfigXmlPath, null);
                 var slaveNodeList = serviceConfig.SlaveNodeList;
                 if (listenPort != 0)
                 {
-                    var find = slaveNodeList.Find(node => node.ListenPort == listenPort);
-                    if (find == null)
+                    var foundNode = slaveNodeList.Find(node => node.ListenPort == listenPort);
+                    if (foundNode == null)
                     {
                         AddMessage(string.Format("Failed to find slave node with listen port {0}", listenPort));
                         return 2;
                     }
 
-                    AddMessage(string.Format("Worker protocol version {0}", find.WorkerProtocolVersion));
-                    Worker worker = new Worker(find, serviceConfig, this._notifier);
+                    AddMessage(string.Format("Worker protocol version {0}", foundNode.WorkerProtocolVersion));
+                    Worker worker = new Worker(foundNode, serviceConfig, this._notifier);
                     return worker.Launch(workerNum, this.GetLogDirectory()) ? 0 : 3;
                 }
                 else
@@ -277,15 +277,15 @@ namespace Elysium.WorkerLauncher.ViewModel
                 if (serviceConfigXmlPath == null)
                 {
                     this.AddMessage("Failed to find ServiceConfig.xml");
-                    return Error.ServiceConfgXmlIsNotFound;
+                    return Error.ServiceConfigXmlIsNotFound;
                 }
 
                 ServiceConfig serviceConfig = ServiceConfig.LoadServiceConfigXml(serviceConfigXmlPath, null);
                 var slaveNodeList = serviceConfig.SlaveNodeList;
                 if (listenPort != 0)
                 {
-                    var find = slaveNodeList.Find(node => node.ListenPort == listenPort);
-                    if (find == null)
+                    var foundNode = slaveNodeList.Find(node => node.ListenPort == listenPort);
+                    if (foundNode == null)
                     {
                         // The {0} is filled in by AddMessage. The port is formatted with the
                         // invariant culture so digit grouping stays the same on every locale.
@@ -293,7 +293,7 @@ namespace Elysium.WorkerLauncher.ViewModel
                         return 2;
                     }
 
-                    Worker worker = new Worker(find, serviceConfig, this._notifier);
+                    Worker worker = new Worker(foundNode, serviceConfig, this._notifier);
                     return worker.Stop(this.GetLogDirectory()) ? 0 : 3;
                 }
                 else
