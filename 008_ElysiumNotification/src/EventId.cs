@@ -41,7 +41,6 @@ namespace Elysium.Notification
 			int currentId;
 			lock (idLock)
 			{
-				currentId = Id;
 				Id = Id + 1;
 				// Returns the value after the increment, so a fresh instance yields 1 first, then
 				// 2.

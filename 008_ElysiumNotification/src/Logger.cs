@@ -66,10 +66,10 @@ namespace Elysium.Notification
 		/// <param name="eventId">イベントID</param>
 		public void LogInfoXml(string xml, EventId eventId)
 		{
-			var strInput = new System.Xml.XmlDocument();
+			var doc = new XmlDocument();
 			// Malformed XML throws XmlException here, before anything is logged.
-			strInput.LoadXml(xml);
-			Log(strInput, TraceEventType.Information, eventId);
+			doc.LoadXml(xml);
+			Log(doc, TraceEventType.Information, eventId);
 		}
 
 		/// <summary>
@@ -89,9 +89,9 @@ namespace Elysium.Notification
 		/// <param name="eventId">イベントID</param>
 		public void LogDebugXml(string xml, EventId eventId)
 		{
-			var strInput = new System.Xml.XmlDocument();
-			strInput.LoadXml(xml);
-			Log(strInput, TraceEventType.Verbose, eventId);
+			var doc = new XmlDocument();
+			doc.LoadXml(xml);
+			Log(doc, TraceEventType.Verbose, eventId);
 		}
 
 		/// <summary>
@@ -190,9 +190,8 @@ namespace Elysium.Notification
 			{
 				// Only text writer listeners are closed. Other listeners on the source are left
 				// open.
-				if (traceListener is TextWriterTraceListener)
+				if (traceListener is TextWriterTraceListener textWriterTraceListener)
 				{
-					var textWriterTraceListener = traceListener as TextWriterTraceListener;
 					textWriterTraceListener.Close();
 				}
 			}
