@@ -465,8 +465,6 @@ namespace Elysium.ApplicationBase.Controls
 
             // If there are no items, cancel the selected item.
             this._comboBox.SelectedIndex = -1;
-
-            return;
         }
 
 
