@@ -37,8 +37,8 @@ namespace Elysium.Component.Service
 
             // Replaces the designer-set source and name with the assembly title, so log entries
             // and the installed service name agree.
-            this.eventLog.Source = Version.serviceName;
-            this.ServiceName = Version.serviceName;
+            this.eventLog.Source = Version.ServiceName;
+            this.ServiceName = Version.ServiceName;
         }
 
         protected override void OnStart(string[] args)

@@ -4,7 +4,7 @@ using System.Diagnostics;
 namespace Elysium.Component.Service
 {
     /// <summary>
-    /// Every entry uses Version.serviceName as its event source, and each level carries its own
+    /// Every entry uses Version.ServiceName as its event source, and each level carries its own
     /// fixed event ID.
     /// </summary>
     internal static class ComponentEventLogger
@@ -22,22 +22,22 @@ namespace Elysium.Component.Service
 
         private static void Write(string eventData, EventLogEntryType eventLevel)
         {
-            EventLog.WriteEntry(Version.serviceName, eventData, eventLevel, eventIdDictionary[eventLevel]);
+            EventLog.WriteEntry(Version.ServiceName, eventData, eventLevel, eventIdDictionary[eventLevel]);
         }
 
         public static void Error(string eventData)
         {
-            EventLog.WriteEntry(Version.serviceName, eventData, EventLogEntryType.Error, eventIdDictionary[EventLogEntryType.Error]);
+            EventLog.WriteEntry(Version.ServiceName, eventData, EventLogEntryType.Error, eventIdDictionary[EventLogEntryType.Error]);
         }
 
         public static void Warn(string eventData)
         {
-            EventLog.WriteEntry(Version.serviceName, eventData, EventLogEntryType.Warning, eventIdDictionary[EventLogEntryType.Warning]);
+            EventLog.WriteEntry(Version.ServiceName, eventData, EventLogEntryType.Warning, eventIdDictionary[EventLogEntryType.Warning]);
         }
 
         public static void Info(string eventData)
         {
-            EventLog.WriteEntry(Version.serviceName, eventData, EventLogEntryType.Information, eventIdDictionary[EventLogEntryType.Information]);
+            EventLog.WriteEntry(Version.ServiceName, eventData, EventLogEntryType.Information, eventIdDictionary[EventLogEntryType.Information]);
         }
     }
 }

@@ -21,9 +21,9 @@ namespace Elysium.Component.Service
             processInstaller = new ServiceProcessInstaller();
             serviceInstaller = new ServiceInstaller();
 
-            serviceInstaller.Description = Version.serviceName;
-            serviceInstaller.DisplayName = Version.serviceName;
-            serviceInstaller.ServiceName = Version.serviceName;
+            serviceInstaller.Description = Version.ServiceName;
+            serviceInstaller.DisplayName = Version.ServiceName;
+            serviceInstaller.ServiceName = Version.ServiceName;
             serviceInstaller.StartType = ServiceStartMode.Automatic;
 
             Installers.Add(serviceInstaller);

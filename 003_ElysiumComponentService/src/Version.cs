@@ -9,7 +9,7 @@ namespace Elysium.Component.Service
         /// Taken from AssemblyTitle. Without that attribute, type initialization fails with a null
         /// dereference.
         /// </summary>
-        public static readonly string serviceName =
+        public static readonly string ServiceName =
                         ((AssemblyTitleAttribute)System.Attribute.GetCustomAttribute(assembly, typeof(AssemblyTitleAttribute))).Title;
     }
 }

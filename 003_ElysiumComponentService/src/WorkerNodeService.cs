@@ -22,7 +22,7 @@ namespace Elysium.Component.Service
                 if (_logger == null)
                 {
                     _logger = new EventLogger(
-                        Version.serviceName,
+                        Version.ServiceName,
                         820,
                         828,
                         829
@@ -237,7 +237,7 @@ namespace Elysium.Component.Service
         /// </summary>
         public WorkerNodeService()
         {
-            this.ServiceName = Version.serviceName;
+            this.ServiceName = Version.ServiceName;
         }
     }
 }
