@@ -63,7 +63,7 @@ namespace Elysium.Tests.WorkerNodeLibrary
 				node.HideNotInstalledComponents();
 				var shown = node.AsfalisSetting.ComponentTable.DisabledView.ToTable().Rows.Cast<System.Data.DataRow>().Select(r => r["Component"].ToString()).ToList();
 				Assert.Equal(new[] { "----- Optimizer -----", "----- Adapter -----", "NX - NX 12", "----- CustomComponent -----", "My Checker" }, shown);
-				node.ShowHidenComponents();
+				node.ShowHiddenComponents();
 				Assert.Equal(8, node.AsfalisSetting.ComponentTable.DisabledView.Count);
 			}
 		}

@@ -95,9 +95,9 @@ namespace Elysium.SlaveNode
         {
             ComponentTable.HideNotInstalledComponents();
         }
-        internal void ShowHidenComponents()
+        internal void ShowHiddenComponents()
         {
-            ComponentTable.ShowHidenComponents();
+            ComponentTable.ShowHiddenComponents();
         }
 
         /// <summary>

@@ -92,7 +92,7 @@ namespace Elysium.SlaveNode
             DisabledView.RowFilter = string.Format("{0} = false AND {1} = true", ColumnNameEnabled, ColumnNameShown);
         }
 
-        internal void ShowHidenComponents()
+        internal void ShowHiddenComponents()
         {
             DisabledView.RowFilter = string.Format("{0} = false", ColumnNameEnabled);
         }

@@ -124,9 +124,9 @@ namespace Elysium.SlaveNode
             return AsfalisSetting.UpdateInstalledStatus();
         }
 
-        public void ShowHidenComponents()
+        public void ShowHiddenComponents()
         {
-            AsfalisSetting.ShowHidenComponents();
+            AsfalisSetting.ShowHiddenComponents();
         }
 
         #endregion
