@@ -91,12 +91,12 @@ namespace Elysium.WorkerNodeSetting
 				errorMessage = e.Message;
 				return InitializeByApplicationDefault();
 			}
-			var list = parser.PerPortConfigurations;
+			var perPortConfigurations = parser.PerPortConfigurations;
 			// Must be set before the node view models are built, since CurrentCommunicationBase
 			// reads it.
 			workerConfiguration = parser.WorkerConfiguration;
 			return Tuple.Create(
-				list.Select(pp => Create(pp,
+				perPortConfigurations.Select(pp => Create(pp,
 							e3dsComponentDefinitionStore,
 							new WorkerNodeStatus(new StatusChecker(new Communication(CurrentCommunicationBase, pp.ListenPort))),
 							configMapper,
@@ -190,9 +190,9 @@ namespace Elysium.WorkerNodeSetting
 			// Every node's StartSave runs before the file is written, and CommitSave only after a
 			// successful write.
 			Save(workerNodeList.Select(w => w.StartSave()), WorkerConfiguration.Create(workerConfigurationViewModel));
-			foreach (var list in workerNodeList)
+			foreach (var workerNode in workerNodeList)
 			{
-				list.CommitSave();
+				workerNode.CommitSave();
 			}
 
 			// Nodes are reset in parallel against the new communication settings, and the call
@@ -204,7 +204,6 @@ namespace Elysium.WorkerNodeSetting
 					w.Reset(CurrentCommunicationBase);
 				});
 			})).Wait();
-			return;
 		}
 
 		public bool DriveMountable => new DriveMountSettingAdapter(workerConfiguration)?.Mountable ?? false;

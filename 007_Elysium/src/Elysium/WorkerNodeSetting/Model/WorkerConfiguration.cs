@@ -13,7 +13,7 @@ namespace Elysium.WorkerNodeSetting.Model
         /// Held as a string because all settings are kept as text; used when the loaded config has
         /// no lifetime.
         /// </summary>
-        public static readonly string defaultWorkFolderMinLifeTime = "30";
+        public static readonly string DefaultWorkFolderMinLifeTime = "30";
 
         public string LicenseFile { get; private set; }
         public string BindAddress { get; private set; }
@@ -80,7 +80,7 @@ namespace Elysium.WorkerNodeSetting.Model
                 TlsCertificatePath = communicationSource.TlsCertificatePath,
                 TlsPrivateKeyPath = communicationSource.TlsPrivateKeyPath,
                 LocalWorkFolderPath = config.LocalWorkFolderPath,
-                WorkFolderMinLifeTime = config.WorkFolderMinLifeTime ?? defaultWorkFolderMinLifeTime,
+                WorkFolderMinLifeTime = config.WorkFolderMinLifeTime ?? DefaultWorkFolderMinLifeTime,
                 MappedDriveLetter = driveMountSource.MappedDriveLetter,
                 MappedDriveUncPath = driveMountSource.MappedDriveUncPath,
                 MappedUserName = driveMountSource.MappedUserName,

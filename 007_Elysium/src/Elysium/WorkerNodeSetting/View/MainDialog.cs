@@ -1401,8 +1401,7 @@ namespace Elysium.WorkerNodeSetting.View
 			{
 				foreach (var node in nodes.Cast<TreeNode>())
 				{
-					object tagObject = node.Tag;
-					if (tagObject is string guid)
+					if (node.Tag is string guid)
 					{
 						var workerNode =
 							this.mainDialogViewModel.WorkerNodeList.FirstOrDefault(wn => wn.Guid == guid);
@@ -1425,8 +1424,7 @@ namespace Elysium.WorkerNodeSetting.View
 			}
 			foreach (var node in nodes.Cast<TreeNode>())
 			{
-				object tagObject = node.Tag;
-				if (tagObject is string guid)
+				if (node.Tag is string guid)
 				{
 					var workerNode = this.mainDialogViewModel.WorkerNodeList.FirstOrDefault(wn => wn.Guid == guid);
 					bool allMandatoryConfigurationConfigured = workerNode.AreAllMandatoryConfigurationsConfigured;
@@ -1523,7 +1521,7 @@ namespace Elysium.WorkerNodeSetting.View
 			this.mainDialogViewModel.MakeEdited();
 		}
 
-		private void FillValueColumnHandler(object sender, CollectionChangeEventArgs changed)
+		private void FillValueColumnHandler(object sender, CollectionChangeEventArgs e)
 		{
 			var valueColumn = dataGridViewEnvironmentVariable.Columns["Value"];
 			if (valueColumn != null)
@@ -1577,11 +1575,11 @@ namespace Elysium.WorkerNodeSetting.View
 				if(controlInitialized.ContainsKey(tb) == false) controlInitialized.Add(tb, false);
 				// OnValidation pushes the text to the view model only after the Validating handler
 				// accepts it, so an out-of-range port never reaches the worker node.
-				tb.DataBindings.Add("Text", workerNode, attr, true, DataSourceUpdateMode.OnValidation).BindingComplete += (sender, target) =>
+				tb.DataBindings.Add("Text", workerNode, attr, true, DataSourceUpdateMode.OnValidation).BindingComplete += (sender, e) =>
 				{
-					if (target.BindingCompleteState == BindingCompleteState.Success)
+					if (e.BindingCompleteState == BindingCompleteState.Success)
 					{
-						if (tb == target.Binding.Control)
+						if (tb == e.Binding.Control)
 						{
 							controlInitialized[tb] = true;
 						}
@@ -1608,11 +1606,11 @@ namespace Elysium.WorkerNodeSetting.View
 				StopBindings(tb);
 				tb.DataBindings.Clear();
 				if(controlInitialized.ContainsKey(tb) == false) controlInitialized.Add(tb, false);
-				tb.DataBindings.Add("Text", workerNode, attr, true, DataSourceUpdateMode.OnValidation).BindingComplete += (sender, target) =>
+				tb.DataBindings.Add("Text", workerNode, attr, true, DataSourceUpdateMode.OnValidation).BindingComplete += (sender, e) =>
 				{
-					if (target.BindingCompleteState == BindingCompleteState.Success)
+					if (e.BindingCompleteState == BindingCompleteState.Success)
 					{
-						if (tb == target.Binding.Control)
+						if (tb == e.Binding.Control)
 						{
 							controlInitialized[tb] = true;
 						}
@@ -1664,28 +1662,28 @@ namespace Elysium.WorkerNodeSetting.View
 
 		private List<string> SelectedComponentList(ListBox listBox)
 		{
-			var dataRowViewList = new List<string>();
-			foreach (var dataRow in listBox.SelectedItems)
+			var componentDefinitionIdList = new List<string>();
+			foreach (var item in listBox.SelectedItems)
 			{
-				if (dataRow is DataRowView dataRowView)
+				if (item is DataRowView dataRowView)
 				{
 					var dr = dataRowView.Row;
 					if (!dr.IsNull(ComponentListViewModel.ColumnNameComponentDefinitionId))
 					{
-						dataRowViewList.Add(dr[ComponentListViewModel.ColumnNameComponentDefinitionId] as string);
+						componentDefinitionIdList.Add(dr[ComponentListViewModel.ColumnNameComponentDefinitionId] as string);
 					}
 				}
 			}
 
-			return dataRowViewList;
+			return componentDefinitionIdList;
 		}
 
 		private List<DataRow> SelectedRowList(ListBox listBox)
 		{
 			var dataRowList = new List<DataRow>();
-			foreach (var dataRow in listBox.SelectedItems)
+			foreach (var item in listBox.SelectedItems)
 			{
-				if (dataRow is DataRowView dataRowView)
+				if (item is DataRowView dataRowView)
 				{
 					dataRowList.Add(dataRowView.Row);
 				}

@@ -18,7 +18,7 @@ namespace Elysium.WorkerNodeSetting.ViewModel
     {
         private readonly UserInteraction _userInteraction;
         private string _licenseFile;
-        public string _bindAddress;
+        private string _bindAddress;
         private string _logViewerPath;
         private FileSelectionCommandViewModel _selectLogViewerPathCommandViewModel;
         private string _tlsCertificatePath;
@@ -36,8 +36,8 @@ namespace Elysium.WorkerNodeSetting.ViewModel
         private string _localWorkFolderPath;
         private DirectorySelectionCommandViewModel _selectMappedDriveUncPathCommandViewModel;
         private DirectorySelectionCommandViewModel _selectLocalWorkFolderPathCommandViewModel;
-        private bool _enable_work_folder_min_life_time;
-        private string _work_folder_min_life_time;
+        private bool _enableWorkFolderMinLifeTime;
+        private string _workFolderMinLifeTime;
 
         public string LicenseFile
         {
@@ -246,16 +246,16 @@ namespace Elysium.WorkerNodeSetting.ViewModel
         {
             get
             {
-                return _enable_work_folder_min_life_time;
+                return _enableWorkFolderMinLifeTime;
             }
             // Turning the option on with no stored lifetime fills in the default first, so the
             // field never shows empty right after it is enabled.
             set
             {
-                _enable_work_folder_min_life_time = value;
-                if (string.IsNullOrEmpty(_work_folder_min_life_time))
+                _enableWorkFolderMinLifeTime = value;
+                if (string.IsNullOrEmpty(_workFolderMinLifeTime))
                 {
-                    _work_folder_min_life_time = WorkerConfiguration.defaultWorkFolderMinLifeTime;
+                    _workFolderMinLifeTime = WorkerConfiguration.DefaultWorkFolderMinLifeTime;
                     OnPropertyChanged("WorkFolderMinLifeTime");
                 }
                 OnPropertyChanged("EnableWorkFolderMinLifeTime");
@@ -268,13 +268,13 @@ namespace Elysium.WorkerNodeSetting.ViewModel
             {
                 // While the option is off this returns an empty string, and an empty value is what
                 // marks the option as disabled when read back.
-                return _enable_work_folder_min_life_time ? _work_folder_min_life_time : String.Empty;
+                return _enableWorkFolderMinLifeTime ? _workFolderMinLifeTime : String.Empty;
             }
             set
             {
-                if (_work_folder_min_life_time != value)
+                if (_workFolderMinLifeTime != value)
                 {
-                    _work_folder_min_life_time = value;
+                    _workFolderMinLifeTime = value;
                     OnPropertyChanged("WorkFolderMinLifeTime");
                 }
             }
@@ -304,19 +304,19 @@ namespace Elysium.WorkerNodeSetting.ViewModel
                 _localWorkFolderPath = viewModel.LocalWorkFolderPath;
                 // This copies the getter result, so a source with the option off passes an empty
                 // string here and the copy starts disabled.
-                _work_folder_min_life_time = viewModel.WorkFolderMinLifeTime;
+                _workFolderMinLifeTime = viewModel.WorkFolderMinLifeTime;
                 aesPassword = viewModel.aesPassword;
             }
             // Only null is replaced by the default; an empty string is kept, because empty means
             // the option is off.
-            if (_work_folder_min_life_time == null)
+            if (_workFolderMinLifeTime == null)
             {
-                _work_folder_min_life_time = WorkerConfiguration.defaultWorkFolderMinLifeTime;
+                _workFolderMinLifeTime = WorkerConfiguration.DefaultWorkFolderMinLifeTime;
             }
 
             // The flag is derived from the value: null becomes the default and counts as on, empty
             // counts as off.
-            _enable_work_folder_min_life_time = !string.IsNullOrEmpty(_work_folder_min_life_time);
+            _enableWorkFolderMinLifeTime = !string.IsNullOrEmpty(_workFolderMinLifeTime);
 
             if (string.IsNullOrEmpty(_logViewerPath))
                 _logViewerPath = Settings.Default.LogViewer;
@@ -337,8 +337,8 @@ namespace Elysium.WorkerNodeSetting.ViewModel
                 _tlsCertificatePath = workerConfiguration.TlsCertificatePath,
                 _tlsPrivateKeyPath = workerConfiguration.TlsPrivateKeyPath,
                 _localWorkFolderPath = workerConfiguration.LocalWorkFolderPath,
-                _work_folder_min_life_time = workerConfiguration.WorkFolderMinLifeTime ?? WorkerConfiguration.defaultWorkFolderMinLifeTime,
-                _enable_work_folder_min_life_time = workerConfiguration.WorkFolderMinLifeTime != string.Empty,
+                _workFolderMinLifeTime = workerConfiguration.WorkFolderMinLifeTime ?? WorkerConfiguration.DefaultWorkFolderMinLifeTime,
+                _enableWorkFolderMinLifeTime = workerConfiguration.WorkFolderMinLifeTime != string.Empty,
 
                 _mappedDriveLetter = workerConfiguration.MappedDriveLetter,
                 _mappedDriveUncPath = workerConfiguration.MappedDriveUncPath,
@@ -401,7 +401,7 @@ namespace Elysium.WorkerNodeSetting.ViewModel
                     // This checks the backing field rather than the getter, so a non-numeric value
                     // is still flagged while the option is off.
                     case "WorkFolderMinLifeTime":
-                        result = ValidateInteger(_work_folder_min_life_time);
+                        result = ValidateInteger(_workFolderMinLifeTime);
                         break;
                 }
                 return result;
@@ -419,9 +419,7 @@ namespace Elysium.WorkerNodeSetting.ViewModel
                 return null;
             }
 
-            int intValue;
-            bool isValid = int.TryParse(value, out intValue);
-            if (!isValid)
+            if (!int.TryParse(value, out _))
             {
                 return Resources.InputValidInteger;
             }
