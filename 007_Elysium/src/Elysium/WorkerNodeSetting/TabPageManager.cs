@@ -70,7 +70,7 @@ namespace Elysium.WorkerNodeSetting {
         /// </summary>
         public void ChangeVisibility(TabPage tabPage, bool status) {
             tabPages.ForEach(tabInfo => {
-                if ((tabInfo.TabPage == tabPage)) {
+                if (tabInfo.TabPage == tabPage) {
                     tabInfo.Visible = status;
                 }
             });
