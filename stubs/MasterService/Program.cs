@@ -30,7 +30,7 @@ namespace Elysium.Canvas.MasterServiceStandIn
 			using (var connection = new ConnectionFactory { HostName = args[0] }.CreateConnection())
 			using (var channel = connection.CreateModel())
 			{
-				var queueName = "asfalis." + args[1] + ".master_service_rpc";
+				var queueName = "asfalis." + args[1] + "." + Constants.ExchangeSuffix.MasterServiceRpc;
 				channel.QueueDeclare(queueName, true, false, false, null);
 				var consumer = new EventingBasicConsumer(channel);
 				consumer.Received += (sender, request) =>
